@@ -149,3 +149,9 @@ namespace Rhino.DocObjects
         }
     }
 }
+
+namespace Rhino.DocObjects.Custom
+{
+    // Only named in a using directive; a namespace needs a type to exist in the assembly.
+    internal static class NamespaceMarker { }
+}

@@ -27,3 +27,9 @@ namespace Rhino.Render
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }
+
+namespace Rhino.Render.Fields
+{
+    // Only named in a using directive; a namespace needs a type to exist in the assembly.
+    internal static class NamespaceMarker { }
+}
