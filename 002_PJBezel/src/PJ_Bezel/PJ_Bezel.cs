@@ -220,8 +220,8 @@ namespace PJ_Bezel
                 //wall
                 offsetCrv = curve.Offset(plane, distVal - wallVal, doc.ModelAbsoluteTolerance, offsetCorner[cornerIndex]);
                 offsetMaster = offsetCrv[0];
-                offsetCrvResultTop = offsetCone.Offset(plane, -wallVal, doc.ModelAbsoluteTolerance, offsetCorner[cornerIndex]);
-                offsetCone = offsetCrvResultTop[0];
+                offsetCrvTopResult = offsetCone.Offset(plane, -wallVal, doc.ModelAbsoluteTolerance, offsetCorner[cornerIndex]);
+                offsetCone = offsetCrvTopResult[0];
 
                 crvStartPnt = offsetMaster.PointAtStart;
                 crvEndPnt = offsetCone.PointAtStart;
@@ -300,7 +300,7 @@ namespace PJ_Bezel
                 //Combine
                 Brep[] booleanResult = null;
                 try
-                { booleanResult = Brep.CreateBooleanDifference(coneResultTopCap, capметBottom, doc.ModelAbsoluteTolerance); }
+                { booleanResult = Brep.CreateBooleanDifference(capметBottom, coneResultTopCap, doc.ModelAbsoluteTolerance); }
                 catch { ;}
 
                 Guid previewBooleanGuid = new Guid();
