@@ -1,6 +1,8 @@
 // Part of the plain stand-in for Rhino's SDK (RhinoCommon): brep booleans, joins and planar caps.
 // Approximate, with no CSG kernel: a boolean classifies whole grid cells of one operand as inside or outside
-// the other (ray parity along the three axes against the other's triangles, majority of the three); no cell
+// the other (ray parity along the three axes against the other's triangles, majority of the three; in a
+// difference each cell is tested a small step off its face, on the side it bounds, so that faces lying on
+// each other are classified); no cell
 // is cut, so the seam between the two operands' kept cells is jagged at cell size and the result is marked
 // closed when both operands were closed. Pieces are the connected groups of kept cells (cells of one operand
 // sharing a point; cells of the two operands whose open edges lie within a cell of each other). A join snaps
@@ -53,6 +55,16 @@ namespace Rhino.Geometry
 
         internal int Count => Cells.Count;
         internal Point3d Center(int c) => SrfMath.Centroid4(Corners[4 * c], Corners[4 * c + 1], Corners[4 * c + 2], Corners[4 * c + 3]);
+
+        /// <summary>The cell's centre moved a small step along its normal, to the inside or the outside of this
+        /// brep (so that a cell lying on a face of the other operand is classified by the side it bounds).</summary>
+        internal Point3d Beside(int c, InsideTester own, bool inside)
+        {
+            var n = SrfMath.Unit(SrfMath.CellNormal(Corners[4 * c], Corners[4 * c + 1], Corners[4 * c + 2], Corners[4 * c + 3]));
+            var step = SrfMath.Mul(n, 1e-3 * Size(c));
+            var p = SrfMath.Add(Center(c), step);
+            return own.Inside(p) == inside ? p : SrfMath.Add(Center(c), SrfMath.Mul(step, -1));
+        }
 
         internal double Size(int c)
         {
@@ -403,7 +415,7 @@ namespace Rhino.Geometry
             var keepA = All(sa.Count, true);
             for (int c = 0; c < sa.Count; c++)
             {
-                var p = sa.Center(c);
+                var p = sa.Beside(c, ta, true);
                 foreach (var t in bt) if (t.Inside(p)) { keepA[c] = false; break; }
             }
             var ops = new List<CellSoup> { sa }; var keep = new List<bool[]> { keepA }; var flip = new List<bool> { false };
@@ -412,7 +424,7 @@ namespace Rhino.Geometry
                 var k = new bool[bs[j].Count];
                 for (int c = 0; c < k.Length; c++)
                 {
-                    var p = bs[j].Center(c);
+                    var p = bs[j].Beside(c, bt[j], false);
                     k[c] = ta.Inside(p);
                     for (int o = 0; o < bs.Count && k[c]; o++) if (o != j && bt[o].Inside(p)) k[c] = false;
                 }
