@@ -2,8 +2,7 @@
 // Approximate, with no CSG kernel: a boolean classifies whole grid cells of one operand as inside or outside
 // the other (ray parity along the three axes against the other's triangles, majority of the three; in a
 // difference each cell is tested a small step off its face, on the side it bounds, so that faces lying on
-// each other are classified); no cell
-// is cut, so the seam between the two operands' kept cells is jagged at cell size and the result is marked
+// each other are classified); no cell is cut, so the seam between the two operands' kept cells is jagged at cell size and the result is marked
 // closed when both operands were closed. Pieces are the connected groups of kept cells (cells of one operand
 // sharing a point; cells of the two operands whose open edges lie within a cell of each other). A join snaps
 // the open boundary points of one brep onto those of another within half an edge length; a planar cap is
