@@ -55,7 +55,7 @@ namespace Rhino.Geometry
         public static MeshingParameters Default => new MeshingParameters();
     }
 
-    public class Mesh : GeometryBase
+    public partial class Mesh : GeometryBase
     {
         public Mesh() { }
 

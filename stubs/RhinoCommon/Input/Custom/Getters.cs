@@ -114,6 +114,13 @@ namespace Rhino.Input.Custom
             return true;
         }
 
+        public bool Constrain(Mesh mesh, bool allowPickingPointOffObject)
+        {
+            mesh = mesh.DuplicateMesh();
+            constraint = p => mesh.Faces.Count > 0 ? mesh.ClosestPoint(p) : p;
+            return true;
+        }
+
         static Point3d ProjectToLine(Point3d from, Point3d to, Point3d p)
         {
             var direction = to - from;
