@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Rhino;
 using Rhino.Commands;
+using Rhino.Input;
 using Rhino.Input.Custom;
 using Rhino.Geometry;
 
