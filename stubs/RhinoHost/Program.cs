@@ -126,6 +126,7 @@ namespace RhinoHost
                 if (attributes.Groups.Count > 0) parts.Add("group " + string.Join(",", attributes.Groups));
                 Console.WriteLine("  " + string.Join(" | ", parts));
             }
+            if (doc.RenderMaterials.Any()) Console.WriteLine("Materials: " + string.Join(", ", doc.RenderMaterials.Select(m => m.Name)));
         }
     }
 }

@@ -1,12 +1,15 @@
 // Stand-in for Rhino's SDK: render materials and the document's material table.
 using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
 
 namespace Rhino.Render
 {
     public class RenderMaterial
     {
         public string Name { get; set; }
+
+        public Color Color { get; set; }
     }
 
     public class RenderMaterialTable : IEnumerable<RenderMaterial>
