@@ -2,7 +2,8 @@
 // builders. A brep is a list of faces; each face is a grid of points (see Surface.cs) with a mask of cut
 // cells. Its mesh for output has two triangles per kept grid cell. Approximate: there are no edges, trims
 // or loops as objects; closedness is found by matching the edges of the grid cells of all faces (points
-// compared at 1e-6). Booleans, joins and caps are in BrepBoolean.cs, lofts, sweeps and pipes in BrepBuild.cs.
+// compared at 1e-6). Booleans, joins and caps are in BrepBoolean.cs, lofts, sweeps and pipes in BrepBuild.cs,
+// splits, edge curves and offsets in Brep.Split.cs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -62,6 +63,31 @@ namespace Rhino.Geometry
             f.OwnerBrep = owner; f.FaceIndex = List.Count;
             List.Add(f);
             return f;
+        }
+
+        public void RemoveAt(int index)
+        {
+            List.RemoveAt(index);
+            for (int i = 0; i < List.Count; i++) List[i].FaceIndex = i;
+        }
+
+        /// <summary>Splits each face at the kinks its loft recorded (where the segments of its first curve meet;
+        /// the stand-in keeps no kink angles, so a straight polyline's vertices count too).</summary>
+        public bool SplitKinkyFaces()
+        {
+            var old = new List<BrepFace>(List);
+            List.Clear();
+            foreach (var f in old)
+            {
+                var pieces = new List<Surface> { f };
+                foreach (var u in f.Kinks ?? new double[0])
+                {
+                    var parts = pieces[pieces.Count - 1].Split(0, u);
+                    if (parts.Length == 2) { pieces[pieces.Count - 1] = parts[0]; pieces.Add(parts[1]); }
+                }
+                foreach (var p in pieces) Add(p).Kinks = null;
+            }
+            return true;
         }
     }
 

@@ -28,7 +28,7 @@ namespace Rhino.Geometry
             double cell = list.Average(c => c.GetLength()) / segs;
             var rows = Straight(sections, cell);
             var b = new Brep();
-            b.AddFace(GridBuild.FromRows<NurbsSurface>(rows));
+            b.AddFace(GridBuild.FromRows<NurbsSurface>(rows)).Kinks = KinksOf(list[0]);
             return new[] { b };
         }
 

@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace Rhino.Geometry
 {
-    public abstract class Curve : GeometryBase
+    public abstract partial class Curve : GeometryBase
     {
         // ---- representation (internal; other stand-in parts may read Pts, but change it only through SetShape) ----
         internal Point3d[] Pts = new Point3d[0];   // polyline samples; closed => last == first
@@ -285,7 +285,8 @@ namespace Rhino.Geometry
 
         public CurveOrientation ClosedCurveOrientation() => ClosedCurveOrientation(Vector3d.ZAxis);
 
-        /// <summary>True when the closed curve's samples lie on one circle (within 1e-6 relative).</summary>
+        /// <summary>True when the closed curve's samples lie on one circle (within 1e-6 relative) and no segment spans
+        /// more than 1/16 of a turn (so a polygon inscribed in a circle, such as a rectangle, is not one).</summary>
         public bool TryGetCircle(out Circle circle) => TryGetCircle(out circle, 1e-6);
 
         public bool TryGetCircle(out Circle circle, double tolerance)
@@ -294,6 +295,8 @@ namespace Rhino.Geometry
             if (!IsClosed || Pts.Length < 4) return false;
             if (!Circle.TryFitCircleToPoints(Pts, out Circle c)) return false;
             double tol = tolerance * Math.Max(1, c.Radius);
+            for (int i = 0; i + 1 < Pts.Length; i++)
+                if (Pts[i].DistanceTo(Pts[i + 1]) > 2 * c.Radius * Math.Sin(Math.PI / 16) + tol) return false;
             foreach (Point3d p in Pts)
                 if (Math.Abs(p.DistanceTo(c.Center) - c.Radius) > tol || Math.Abs(c.Plane.DistanceTo(p)) > tol) return false;
             circle = c;

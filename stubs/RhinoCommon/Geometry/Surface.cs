@@ -1,7 +1,8 @@
 // Part of the plain stand-in for Rhino's SDK (RhinoCommon): surfaces.
 // A surface here is a grid of points (u count x v count) evaluated bilinearly over its domain, with an
 // optional mask of grid cells that are cut away. Approximate: no NURBS evaluation; normals, closest points
-// and splits are taken from the grid cells (flat quads); an extrusion to a point is a grid of straight rows.
+// and splits are taken from the grid cells (flat quads); an extrusion to a point is a grid of straight rows
+// (from the profile's own points when it is a brep edge, so that it closes on that brep, else from 128 samples).
 using System;
 using System.Collections.Generic;
 
@@ -14,6 +15,7 @@ namespace Rhino.Geometry
         internal Point3d[] Pts;              // Pts[i + Nu * j]
         internal bool[] Removed;             // per cell (Nu-1)*(Nv-1), true = cut away; null = none
         internal double U0 = 0, U1 = 1, V0 = 0, V1 = 1;
+        internal double[] Kinks;             // u parameters where a loft's curves have kinks (see SplitKinkyFaces)
 
         internal Point3d P(int i, int j) => Pts[i + Nu * j];
         internal int CellCount => (Nu - 1) * (Nv - 1);
@@ -183,7 +185,7 @@ namespace Rhino.Geometry
         {
             if (profile == null || !apexPoint.IsValidPoint()) return null;
             int segs = GridBuild.Segs(profile);
-            var row = GridBuild.Sample(profile, segs);
+            var row = profile.KeepSamples ? profile.GetSamples() : GridBuild.Sample(profile, segs);
             double len = profile.GetLength();
             double h = 0; foreach (var p in row) h = Math.Max(h, SrfMath.Dist(p, apexPoint));
             int rows = GridBuild.Divs(h, len / segs, 2, 32);
