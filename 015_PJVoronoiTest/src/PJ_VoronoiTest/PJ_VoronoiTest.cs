@@ -207,7 +207,7 @@ namespace PJ_VoronoiTest
                             foreach (Curve cur in crvlist1)
                             {
                                 Vector3d vStart = cur.TangentAtStart;
-                                if (vEnd.EpsilonEquals(vStart, doc.ModelAbsoluteTolerance) && crvlist1[i].PointAtEnd == cur.PointAtStart)
+                                if (cur != crvlist1[i] && vEnd.EpsilonEquals(vStart, doc.ModelAbsoluteTolerance) && crvlist1[i].PointAtEnd == cur.PointAtStart)
                                 {
                                     List<Curve> joinCurves = new List<Curve>() { crvlist1[i], cur };
                                     Curve[] join = Curve.JoinCurves(joinCurves, doc.ModelAbsoluteTolerance);
