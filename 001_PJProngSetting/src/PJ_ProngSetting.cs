@@ -161,7 +161,7 @@ namespace PJ_ProngSetting
                 getOption.AddOptionDouble("ConeSize", ref optionConeSize);
                 getOption.AddOptionDouble("ConeSlope", ref optionConeSlope);
                 getOption.AddOptionToggle("ProngCap", ref optionProngCap);
-                getOption.AddOptionDouble("Prong Hight", ref optionProngHigth);
+                getOption.AddOptionDouble("ProngHight", ref optionProngHigth);
                 getOption.AddOptionDouble("MiddleRailDiameter", ref optionMidDiam);
                 getOption.AddOptionDouble("MiddleRailHeight", ref optionMidHeigth);
                 getOption.AddOptionDouble("BottomRailDiameter", ref optionBottomDiam);
@@ -517,10 +517,10 @@ namespace PJ_ProngSetting
                 doc.Views.Redraw();
 
 
-                // Cancel ends the loop before the delete below, so the current preview stays in
+                // Enter ends the loop before the delete below, so the current preview stays in
                 // the document.
                 GetResult res = getOption.Get();
-                if (res == GetResult.Cancel)
+                if (res == GetResult.Nothing)
                 {
                     break;
                 }
@@ -551,8 +551,8 @@ namespace PJ_ProngSetting
                     doc.Objects.Delete(i, true);
                 }
 
-                // Enter ends the loop only after the preview objects have been deleted above.
-                if (res == GetResult.Nothing)
+                // Esc ends the loop only after the preview objects have been deleted above.
+                if (res == GetResult.Cancel)
                 {
                     break;
                 }

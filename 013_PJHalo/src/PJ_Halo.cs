@@ -201,6 +201,7 @@ namespace PJ_Halo
                 get.AddOptionToggle("ProngCap", ref prongdCap);
                 get.AddOptionDouble("ProngHight", ref prongPositionOff);
                 get.AddOptionToggle("SlopeType", ref halostyp);
+                get.AddOptionToggle("Flip", ref flip);
 
                 // Accepting nothing lets Enter end the loop with GetResult.Nothing.
                 get.AcceptNothing(true);
@@ -339,13 +340,13 @@ namespace PJ_Halo
                             Point3d midpoint = boundaryCurve.PointAtStart + halopl.ZAxis * -(((bbCenter.DistanceTo(Point3d.Origin)) - 5)/2);
                             Curve bCAsLcA = Curve.CreateControlPointCurve (new Point3d[]{ boundaryCurve.PointAtStart, midpoint, scaledBoundaryCurve.PointAtStart },2);
 
-                            Brep[] sweepaA = Brep.CreateFromSweep(boundaryCurve, lowerCurve, bCAsLcA, true, doc.ModelAbsoluteTolerance);
+                            Brep[] sweepaA = Brep.CreateFromSweep(boundaryCurve, scaledBoundaryCurve, bCAsLcA, true, doc.ModelAbsoluteTolerance);
 
                             midpoint = lowerCurve.PointAtStart + halopl.ZAxis * -(((bbCenter.DistanceTo(Point3d.Origin)) - 5)/2);
 
                             Curve scaledBCuvrSA = Curve.CreateControlPointCurve (new Point3d[]{ lowerCurve.PointAtStart, midpoint, scaledLowerCurve.PointAtStart },2);
 
-                            Brep[] sweepaB = Brep.CreateFromSweep(scaledBoundaryCurve, scaledLowerCurve, scaledBCuvrSA, true, doc.ModelAbsoluteTolerance);
+                            Brep[] sweepaB = Brep.CreateFromSweep(lowerCurve, scaledLowerCurve, scaledBCuvrSA, true, doc.ModelAbsoluteTolerance);
 
                             Brep[] halofromsweeps = Brep.CreateFromLoft(new Curve[] { boundaryCurve, lowerCurve}, Point3d.Unset, Point3d.Unset, LoftType.Straight, false);
 
