@@ -94,7 +94,7 @@ namespace PJ_RW
                         doc.Objects.AddCurve(offsetCurve2[0]);
                     }
                     doc.Objects.AddCurve(nurbsCircle);
-
+                    continue;
                 }
                 else if (get_rc == GetResult.Option)
                 {
