@@ -26,6 +26,8 @@ namespace RhinoHost
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             // Rhino's packages folder, made with the very expression the licence check uses.
             Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\McNeel\Rhinoceros\packages");
+            // And its Desktop folder, where the licence check writes a licence request.
+            Environment.GetFolderPath(Environment.SpecialFolder.Desktop, Environment.SpecialFolderOption.Create);
 
             var doc = new RhinoDoc();
             RhinoDoc.ActiveDoc = doc;

@@ -69,6 +69,7 @@ namespace PJ.Tests
             start.ArgumentList.Add(Path.Combine(Root, "stubs", "RhinoHost", "bin", Configuration, "net10.0", "RhinoHost.dll"));
             foreach (var folder in plugInFolders) start.ArgumentList.Add(Built(folder));
             start.Environment["XDG_CONFIG_HOME"] = appData;
+            start.Environment["HOME"] = appData; // the host makes the Desktop folder there
             setUp?.Invoke(start);
 
             using var process = Process.Start(start);
