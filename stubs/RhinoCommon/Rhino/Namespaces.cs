@@ -3,3 +3,5 @@
 namespace Rhino.FileIO { internal static class NamespaceMarker { } }
 
 namespace Rhino.Runtime { internal static class NamespaceMarker { } }
+
+namespace Rhino.DocObjects.Custom { internal static class NamespaceMarker { } }
