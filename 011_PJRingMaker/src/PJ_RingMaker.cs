@@ -425,7 +425,6 @@ namespace PJ_RingMaker
                 else if (resAcc == GetResult.Point)
                 {
                     ptc = pPt.Point();
-                    selPt.Add(ptc);
 
                     ringSize.ClosestPoint(ptc, out double tp);
                     Vector3d ax = ringSize.TangentAt(tp);
@@ -433,10 +432,6 @@ namespace PJ_RingMaker
                     // The placement plane's normal is the rail tangent. The height pick is
                     // constrained to this cross-section plane.
                     Plane rPlSc = new Plane(ptc, ax);
-
-                    // Every branch that continues after this Add leaves selPt and selPuckPlane one
-                    // entry longer than selPucks.
-                    selPuckPlane.Add(rPlSc);
 
                     Transform tr = Rhino.Geometry.Transform.PlaneToPlane(Plane.WorldXY, rPl);
 
@@ -504,6 +499,9 @@ namespace PJ_RingMaker
                     // Kept so cancelling later can remove the placed profiles.
                     guidDelList.Add(geomId);
 
+                    // The three parallel lists get their entries together, once both prompts are done.
+                    selPt.Add(ptc);
+                    selPuckPlane.Add(rPlSc);
                     selPucks.Add(cloneNc);
                 }
             }
