@@ -7,7 +7,7 @@ namespace Rhino.UI
 {
     public enum ShowMessageButton { OK, OKCancel, YesNo, YesNoCancel }
 
-    public enum ShowMessageIcon { None, Error, Question, Warning, Information }
+    public enum ShowMessageIcon { None, Error, Question, Warning, Information, Stop }
 
     public enum ShowMessageResult { None, OK, Cancel, Yes, No }
 
