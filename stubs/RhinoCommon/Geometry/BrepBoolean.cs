@@ -1,6 +1,8 @@
 // Part of the plain stand-in for Rhino's SDK (RhinoCommon): brep booleans, joins and planar caps.
 // Approximate, with no CSG kernel: a boolean classifies whole grid cells of one operand as inside or outside
-// the other (ray parity along the three axes against the other's triangles, majority of the three); no cell
+// the other (ray parity along the three axes against the other's triangles, majority of the three), tested a
+// little to either side of the cell: a cell on the other's surface (coincident faces) is classified by the side
+// that matters (a difference's kept operand: its inner side; the cutter and a union: the outer side); no cell
 // is cut, so the seam between the two operands' kept cells is jagged at cell size and the result is marked
 // closed when both operands were closed. Pieces are the connected groups of kept cells (cells of one operand
 // sharing a point; cells of the two operands whose open edges lie within a cell of each other). A join snaps
@@ -246,11 +248,28 @@ namespace Rhino.Geometry
         static bool Usable(Brep b) => b != null && b.Faces.Count > 0;
 
         /// <summary>inside[c] for each cell of s, against t (only cells in t's box are tested).</summary>
-        static bool[] Classify(CellSoup s, InsideTester t)
+        static bool[] Classify(CellSoup s, InsideTester own, InsideTester t)
         {
             var r = new bool[s.Count];
-            for (int c = 0; c < s.Count; c++) r[c] = t.Inside(s.Center(c));
+            for (int c = 0; c < s.Count; c++) r[c] = InsideOther(s, own, c, t, true);
             return r;
+        }
+
+        /// <summary>Whether cell c of s is inside the other solid, tested just off the cell on both sides; when the
+        /// two disagree (the cell lies on the other's surface), the answer on the cell's inner (or outer) side.</summary>
+        static bool InsideOther(CellSoup s, InsideTester own, int c, InsideTester other, bool innerSide)
+        {
+            var p = s.Center(c);
+            Point3d c0 = s.Corners[4 * c], c1 = s.Corners[4 * c + 1], c2 = s.Corners[4 * c + 2], c3 = s.Corners[4 * c + 3];
+            var n = SrfMath.Cross(SrfMath.Sub(c2, c0), SrfMath.Sub(c3, c1));
+            if (SrfMath.Len(n) < 1e-24) return other.Inside(p);
+            n = SrfMath.Mul(SrfMath.Unit(n), 0.01 * s.Size(c));
+            Point3d a = SrfMath.Add(p, n), b = SrfMath.Add(p, SrfMath.Mul(n, -1));
+            bool ia = other.Inside(a), ib = other.Inside(b);
+            if (ia == ib) return ia;
+            bool aIn = own.Inside(a), bIn = own.Inside(b);
+            if (aIn == bIn) return other.Inside(p);
+            return aIn == innerSide ? ia : ib;
         }
 
         /// <summary>Pieces made of the selected cells of the operands (flipped where asked).</summary>
@@ -370,9 +389,8 @@ namespace Rhino.Geometry
                 var k = All(soups[i].Count, true);
                 for (int c = 0; c < soups[i].Count; c++)
                 {
-                    var p = soups[i].Center(c);
                     for (int j = 0; j < soups.Count && k[c]; j++)
-                        if (j != i && testers[j].Inside(p)) k[c] = false;
+                        if (j != i && InsideOther(soups[i], testers[i], c, testers[j], false)) k[c] = false;
                 }
                 keep.Add(k);
             }
@@ -402,19 +420,15 @@ namespace Rhino.Geometry
             var sa = new CellSoup(a); var ta = new InsideTester(sa);
             var keepA = All(sa.Count, true);
             for (int c = 0; c < sa.Count; c++)
-            {
-                var p = sa.Center(c);
-                foreach (var t in bt) if (t.Inside(p)) { keepA[c] = false; break; }
-            }
+                foreach (var t in bt) if (InsideOther(sa, ta, c, t, true)) { keepA[c] = false; break; }
             var ops = new List<CellSoup> { sa }; var keep = new List<bool[]> { keepA }; var flip = new List<bool> { false };
             for (int j = 0; j < bs.Count; j++)
             {
                 var k = new bool[bs[j].Count];
                 for (int c = 0; c < k.Length; c++)
                 {
-                    var p = bs[j].Center(c);
-                    k[c] = ta.Inside(p);
-                    for (int o = 0; o < bs.Count && k[c]; o++) if (o != j && bt[o].Inside(p)) k[c] = false;
+                    k[c] = InsideOther(bs[j], bt[j], c, ta, false);
+                    for (int o = 0; o < bs.Count && k[c]; o++) if (o != j && InsideOther(bs[j], bt[j], c, bt[o], false)) k[c] = false;
                 }
                 ops.Add(bs[j]); keep.Add(k); flip.Add(true);
             }
@@ -439,12 +453,12 @@ namespace Rhino.Geometry
 
         static List<Brep> Intersection(CellSoup sa, InsideTester ta, CellSoup sb, InsideTester tb)
         {
-            var ka = Classify(sa, tb); var kb = Classify(sb, ta);
+            var ka = Classify(sa, ta, tb); var kb = Classify(sb, tb, ta);
             return Assemble(new List<CellSoup> { sa, sb }, new List<bool[]> { ka, kb }, new List<bool> { false, false },
                 sa.Brep.IsSolid && sb.Brep.IsSolid);
         }
 
-        /// <summary>The pieces of the first brep(s) cut by the second: the parts outside, then the parts inside.</summary>
+        /// <summary>The pieces of each first brep cut by the second: its parts inside, then its parts outside.</summary>
         public static Brep[] CreateBooleanSplit(Brep firstBrep, Brep secondBrep, double tolerance)
         {
             if (!Usable(firstBrep) || !Usable(secondBrep)) return null;
@@ -460,9 +474,9 @@ namespace Rhino.Geometry
             var result = new List<Brep>();
             foreach (var a in A)
             {
-                result.AddRange(Difference(a, bs, bt));
                 var sa = new CellSoup(a); var ta = new InsideTester(sa);
                 for (int j = 0; j < bs.Count; j++) result.AddRange(Intersection(sa, ta, bs[j], bt[j]));
+                result.AddRange(Difference(a, bs, bt));
             }
             return result.ToArray();
         }
