@@ -10,8 +10,6 @@ namespace Rhino.Geometry
         public Point3d Max { get; set; }
 
         public BoundingBox(Point3d min, Point3d max) { Min = min; Max = max; }
-        public BoundingBox(double minX, double minY, double minZ, double maxX, double maxY, double maxZ)
-        { Min = new Point3d(minX, minY, minZ); Max = new Point3d(maxX, maxY, maxZ); }
         public BoundingBox(IEnumerable<Point3d> points)
         {
             this = Empty;
@@ -20,7 +18,6 @@ namespace Rhino.Geometry
 
         /// <summary>An invalid box (Min greater than Max); a union with it gives the other operand.</summary>
         public static BoundingBox Empty => new BoundingBox(new Point3d(1, 0, 0), new Point3d(-1, 0, 0));
-        public static BoundingBox Unset => new BoundingBox(Point3d.Unset, Point3d.Unset);
 
         public bool IsValid => Min.IsValid && Max.IsValid && Min.X <= Max.X && Min.Y <= Max.Y && Min.Z <= Max.Z;
         public Point3d Center => new Point3d((Min.X + Max.X) / 2, (Min.Y + Max.Y) / 2, (Min.Z + Max.Z) / 2);
@@ -35,7 +32,6 @@ namespace Rhino.Geometry
                 return 2 * (d.X * d.Y + d.Y * d.Z + d.Z * d.X);
             }
         }
-        public double Volume { get { if (!IsValid) return 0; Vector3d d = Diagonal; return d.X * d.Y * d.Z; } }
 
         public void Union(Point3d p)
         {
@@ -44,33 +40,7 @@ namespace Rhino.Geometry
             Max = new Point3d(Math.Max(Max.X, p.X), Math.Max(Max.Y, p.Y), Math.Max(Max.Z, p.Z));
         }
 
-        public void Union(BoundingBox other)
-        {
-            if (!other.IsValid) return;
-            if (!IsValid) { this = other; return; }
-            Union(other.Min); Union(other.Max);
-        }
-
-        public static BoundingBox Union(BoundingBox a, BoundingBox b) { BoundingBox r = a; r.Union(b); return r; }
-
         public bool Contains(Point3d p) => IsValid && p.X >= Min.X && p.X <= Max.X && p.Y >= Min.Y && p.Y <= Max.Y && p.Z >= Min.Z && p.Z <= Max.Z;
-
-        public Point3d[] GetCorners()
-        {
-            Point3d a = Min, b = Max;
-            return new[] {
-                new Point3d(a.X, a.Y, a.Z), new Point3d(b.X, a.Y, a.Z), new Point3d(b.X, b.Y, a.Z), new Point3d(a.X, b.Y, a.Z),
-                new Point3d(a.X, a.Y, b.Z), new Point3d(b.X, a.Y, b.Z), new Point3d(b.X, b.Y, b.Z), new Point3d(a.X, b.Y, b.Z) };
-        }
-
-        /// <summary>Replaces this box by the box of its transformed corners.</summary>
-        public bool Transform(Transform xform)
-        {
-            if (!IsValid) return false;
-            BoundingBox r = Empty;
-            foreach (Point3d c in GetCorners()) r.Union(xform * c);
-            this = r; return true;
-        }
 
         public override string ToString() => Min + " - " + Max;
     }

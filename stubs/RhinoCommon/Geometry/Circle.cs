@@ -16,8 +16,6 @@ namespace Rhino.Geometry
         public Point3d Center { get => _plane.Origin; set => _plane.Origin = value; }
         public Vector3d Normal => _plane.ZAxis;
         public double Diameter { get => 2 * Radius; set => Radius = value / 2; }
-        public double Circumference => 2 * Math.PI * Radius;
-        public bool IsValid => Radius > 0 && _plane.IsValid;
 
         public Circle(double radius) : this(Plane.WorldXY, radius) { }
         public Circle(Plane plane, double radius) { _plane = plane; Radius = radius; }
@@ -25,28 +23,8 @@ namespace Rhino.Geometry
         public Circle(Plane plane, Point3d center, double radius) { _plane = plane; _plane.Origin = center; Radius = radius; }
         /// <summary>Parallel to world XY.</summary>
         public Circle(Point3d center, double radius) { _plane = Plane.WorldXY; _plane.Origin = center; Radius = radius; }
-        /// <summary>Through three points, counter-clockwise in the order given; X axis towards the first point.</summary>
-        public Circle(Point3d point1, Point3d point2, Point3d point3)
-        {
-            this = default;
-            TryFitCircleToPoints(new[] { point1, point2, point3 }, out this);
-        }
 
         public Point3d PointAt(double t) => _plane.Origin + _plane.XAxis * (Radius * Math.Cos(t)) + _plane.YAxis * (Radius * Math.Sin(t));
-        public Vector3d TangentAt(double t) => _plane.XAxis * -Math.Sin(t) + _plane.YAxis * Math.Cos(t);
-
-        public BoundingBox BoundingBox => new BoundingBox(Samples(Segments));
-
-        public bool Transform(Transform xform)
-        {
-            Point3d c = xform * Center;
-            Vector3d x = xform * (_plane.XAxis * Radius), y = xform * (_plane.YAxis * Radius);
-            Plane p = new Plane(c, x, y);
-            _plane = p; Radius = (x.Length + y.Length) / 2;
-            return true;
-        }
-
-        public bool Translate(Vector3d delta) { Center = Center + delta; return true; }
 
         internal Point3d[] Samples(int n)
         {
@@ -117,14 +95,6 @@ namespace Rhino.Geometry
         public Ellipse(Plane plane, double radius1, double radius2) { Plane = plane; Radius1 = radius1; Radius2 = radius2; }
 
         public Point3d PointAt(double t) => Plane.Origin + Plane.XAxis * (Radius1 * Math.Cos(t)) + Plane.YAxis * (Radius2 * Math.Sin(t));
-
-        public bool Transform(Transform xform)
-        {
-            Point3d c = xform * Plane.Origin;
-            Vector3d x = xform * (Plane.XAxis * Radius1), y = xform * (Plane.YAxis * Radius2);
-            Plane = new Plane(c, x, y); Radius1 = x.Length; Radius2 = y.Length;
-            return true;
-        }
 
         public NurbsCurve ToNurbsCurve()
         {

@@ -11,17 +11,6 @@ namespace Rhino.Geometry
         public Interval(double t0, double t1) { T0 = t0; T1 = t1; }
 
         public double Length => T1 - T0;
-        public double Min => Math.Min(T0, T1);
-        public double Max => Math.Max(T0, T1);
-        public double Mid => (T0 + T1) / 2;
-        public bool IsIncreasing => T1 > T0;
-        public bool IsValid => RhinoMath.IsValidDouble(T0) && RhinoMath.IsValidDouble(T1);
-        public static Interval Unset => new Interval(RhinoMath.UnsetValue, RhinoMath.UnsetValue);
-
-        /// <summary>Maps a normalised parameter (0..1) into the interval.</summary>
-        public double ParameterAt(double normalizedParameter) => T0 + normalizedParameter * (T1 - T0);
-        public double NormalizedParameterAt(double t) => T1 == T0 ? 0 : (t - T0) / (T1 - T0);
-        public bool IncludesParameter(double t) => t >= Min && t <= Max;
 
         public static bool operator ==(Interval a, Interval b) => a.T0 == b.T0 && a.T1 == b.T1;
         public static bool operator !=(Interval a, Interval b) => !(a == b);

@@ -15,38 +15,11 @@ namespace Rhino.Geometry
             Vector3d d = direction; d.Unitize();
             From = start; To = start + d * length;
         }
-        public Line(double x0, double y0, double z0, double x1, double y1, double z1)
-        { From = new Point3d(x0, y0, z0); To = new Point3d(x1, y1, z1); }
 
         public double Length => From.DistanceTo(To);
-        public Vector3d Direction => To - From;
-        public Vector3d UnitTangent { get { Vector3d d = To - From; d.Unitize(); return d; } }
-        public bool IsValid => From.IsValid && To.IsValid && From != To;
 
         /// <summary>Normalised parameter: 0 gives From, 1 gives To.</summary>
         public Point3d PointAt(double t) => From + (To - From) * t;
-
-        public double ClosestParameter(Point3d point)
-        {
-            Vector3d d = To - From;
-            double l2 = d * d;
-            return l2 == 0 ? 0 : ((point - From) * d) / l2;
-        }
-
-        public Point3d ClosestPoint(Point3d point, bool limitToFiniteSegment)
-        {
-            double t = ClosestParameter(point);
-            if (limitToFiniteSegment) t = Math.Max(0, Math.Min(1, t));
-            return PointAt(t);
-        }
-
-        public double DistanceTo(Point3d point, bool limitToFiniteSegment) => ClosestPoint(point, limitToFiniteSegment).DistanceTo(point);
-
-        public void Flip() { Point3d a = From; From = To; To = a; }
-
-        public bool Transform(Transform xform) { From = xform * From; To = xform * To; return true; }
-
-        public BoundingBox BoundingBox => new BoundingBox(new[] { From, To });
 
         public NurbsCurve ToNurbsCurve() => Curve.FromPoints(new[] { From, To }, 1) as NurbsCurve;
 

@@ -36,8 +36,6 @@ namespace Rhino.Geometry
         public static Plane WorldZX => new Plane { Origin = Point3d.Origin, XAxis = Vector3d.ZAxis, YAxis = Vector3d.XAxis, ZAxis = Vector3d.YAxis };
         public static Plane Unset => new Plane { Origin = Point3d.Unset, XAxis = Vector3d.Unset, YAxis = Vector3d.Unset, ZAxis = Vector3d.Unset };
 
-        public bool IsValid => Origin.IsValid && ZAxis.IsValid && ZAxis.Length > 0;
-
         /// <summary>Swaps X and Y and reverses the normal (in place).</summary>
         public bool Flip()
         {
@@ -47,28 +45,12 @@ namespace Rhino.Geometry
 
         public bool Translate(Vector3d delta) { Origin = Origin + delta; return true; }
 
-        public bool Transform(Transform xform)
-        {
-            Point3d o = xform * Origin;
-            Vector3d x = xform * XAxis, y = xform * YAxis;
-            Plane p = new Plane(o, x, y);
-            if (!p.ZAxis.IsValid || p.ZAxis.Length == 0) return false;
-            this = p; return true;
-        }
-
         public Point3d PointAt(double u, double v) => Origin + XAxis * u + YAxis * v;
-        public Point3d PointAt(double u, double v, double w) => Origin + XAxis * u + YAxis * v + ZAxis * w;
 
         public bool ClosestParameter(Point3d point, out double s, out double t)
         {
             Vector3d d = point - Origin;
             s = d * XAxis; t = d * YAxis; return true;
-        }
-
-        public Point3d ClosestPoint(Point3d point)
-        {
-            ClosestParameter(point, out double s, out double t);
-            return PointAt(s, t);
         }
 
         /// <summary>Signed distance along the normal.</summary>

@@ -11,8 +11,6 @@ namespace Rhino.Geometry
         public double Z { get; set; }
 
         public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
-        public Point3d(Point3d p) { X = p.X; Y = p.Y; Z = p.Z; }
-        public Point3d(Vector3d v) { X = v.X; Y = v.Y; Z = v.Z; }
 
         public static Point3d Origin => new Point3d(0, 0, 0);
         public static Point3d Unset => new Point3d(RhinoMath.UnsetValue, RhinoMath.UnsetValue, RhinoMath.UnsetValue);
@@ -29,28 +27,18 @@ namespace Rhino.Geometry
 
         public static Point3d Add(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
         public static Point3d Add(Vector3d v, Point3d p) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
-        public static Point3d Add(Point3d a, Point3d b) => new Point3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
-        public static Vector3d Subtract(Point3d a, Point3d b) => a - b;
-        public static Point3d Multiply(Point3d p, double t) => p * t;
-        public static Point3d Divide(Point3d p, double t) => p / t;
 
         public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
-        public static Point3d operator +(Vector3d v, Point3d p) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
         public static Point3d operator +(Point3d a, Point3d b) => new Point3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
         public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-        public static Point3d operator -(Point3d p) => new Point3d(-p.X, -p.Y, -p.Z);
         public static Point3d operator *(Point3d p, double t) => new Point3d(p.X * t, p.Y * t, p.Z * t);
-        public static Point3d operator *(double t, Point3d p) => new Point3d(p.X * t, p.Y * t, p.Z * t);
-        public static Point3d operator /(Point3d p, double t) => new Point3d(p.X / t, p.Y / t, p.Z / t);
         public static bool operator ==(Point3d a, Point3d b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
         public static bool operator !=(Point3d a, Point3d b) => !(a == b);
 
         public bool Equals(Point3d other) => this == other;
         public override bool Equals(object obj) => obj is Point3d p && this == p;
         public override int GetHashCode() => HashCode.Combine(X, Y, Z);
-        public bool EpsilonEquals(Point3d other, double epsilon) =>
-            Math.Abs(X - other.X) <= epsilon && Math.Abs(Y - other.Y) <= epsilon && Math.Abs(Z - other.Z) <= epsilon;
 
         public override string ToString() =>
             string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", X, Y, Z);

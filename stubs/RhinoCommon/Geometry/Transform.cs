@@ -40,13 +40,11 @@ namespace Rhino.Geometry
         }
 
         public static Transform Identity => new Transform(1);
-        public bool IsIdentity => this == Identity;
 
         public static Transform Translation(Vector3d motion)
         {
             Transform t = Identity; t.M03 = motion.X; t.M13 = motion.Y; t.M23 = motion.Z; return t;
         }
-        public static Transform Translation(double dx, double dy, double dz) => Translation(new Vector3d(dx, dy, dz));
 
         /// <summary>Uniform scale about an anchor point.</summary>
         public static Transform Scale(Point3d anchor, double scaleFactor)
@@ -80,19 +78,6 @@ namespace Rhino.Geometry
             r.M20 = t * x * z - s * y; r.M21 = t * y * z + s * x; r.M22 = t * z * z + c;
             Vector3d o = new Vector3d(rotationCenter);
             return Translation(o) * r * Translation(-o);
-        }
-
-        /// <summary>Rotation taking direction start to direction end about center.</summary>
-        public static Transform Rotation(Vector3d startDirection, Vector3d endDirection, Point3d rotationCenter)
-        {
-            Vector3d axis = Vector3d.CrossProduct(startDirection, endDirection);
-            double angle = Vector3d.VectorAngle(startDirection, endDirection);
-            if (axis.Length < 1e-12)
-            {
-                if (angle < 1e-9) return Identity;
-                axis.PerpendicularTo(startDirection);
-            }
-            return Rotation(angle, axis, rotationCenter);
         }
 
         /// <summary>Maps plane0's frame onto plane1's frame.</summary>
@@ -133,8 +118,6 @@ namespace Rhino.Geometry
             return t;
         }
 
-        public static Transform Multiply(Transform a, Transform b) => a * b;
-
         public static Transform operator *(Transform a, Transform b)
         {
             Transform r = new Transform();
@@ -157,15 +140,6 @@ namespace Rhino.Geometry
             if (w != 1 && w != 0) { x /= w; y /= w; z /= w; }
             return new Point3d(x, y, z);
         }
-
-        public static Vector3d operator *(Transform m, Vector3d v) =>
-            new Vector3d(m.M00 * v.X + m.M01 * v.Y + m.M02 * v.Z,
-                         m.M10 * v.X + m.M11 * v.Y + m.M12 * v.Z,
-                         m.M20 * v.X + m.M21 * v.Y + m.M22 * v.Z);
-
-        /// <summary>The 3x3 part's determinant (negative for mirrors).</summary>
-        public double Determinant =>
-            M00 * (M11 * M22 - M12 * M21) - M01 * (M10 * M22 - M12 * M20) + M02 * (M10 * M21 - M11 * M20);
 
         public static bool operator ==(Transform a, Transform b)
         {

@@ -21,9 +21,6 @@ namespace Rhino.Geometry
         public static Vector3d Unset => new Vector3d(RhinoMath.UnsetValue, RhinoMath.UnsetValue, RhinoMath.UnsetValue);
 
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
-        public double SquareLength => X * X + Y * Y + Z * Z;
-        public bool IsZero => X == 0 && Y == 0 && Z == 0;
-        public bool IsValid => RhinoMath.IsValidDouble(X) && RhinoMath.IsValidDouble(Y) && RhinoMath.IsValidDouble(Z);
 
         /// <summary>Scales this vector to length 1 in place; false (unchanged) for a zero vector.</summary>
         public bool Unitize()
@@ -34,18 +31,12 @@ namespace Rhino.Geometry
             return true;
         }
 
-        public bool Reverse() { X = -X; Y = -Y; Z = -Z; return true; }
-
         public bool EpsilonEquals(Vector3d other, double epsilon) =>
             Math.Abs(X - other.X) <= epsilon && Math.Abs(Y - other.Y) <= epsilon && Math.Abs(Z - other.Z) <= epsilon;
 
         public static Vector3d CrossProduct(Vector3d a, Vector3d b) =>
             new Vector3d(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
         public static double Multiply(Vector3d a, Vector3d b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
-        public static Vector3d Multiply(Vector3d v, double t) => v * t;
-        public static Vector3d Add(Vector3d a, Vector3d b) => a + b;
-        public static Vector3d Subtract(Vector3d a, Vector3d b) => a - b;
-        public static Vector3d Negate(Vector3d v) => -v;
         public static double VectorAngle(Vector3d a, Vector3d b)
         {
             double la = a.Length, lb = b.Length;
