@@ -10,11 +10,11 @@ using System.Collections.Generic;
 
 namespace Rhino.Geometry
 {
-    public enum LoftType { Normal = 0, Loose = 1, Tight = 2, Straight = 3, Uniform = 5 }
+    public enum LoftType { Normal = 0, Straight = 3 }
     public enum PipeCapMode { None = 0, Flat = 1, Round = 2 }
-    public enum SweepFrame { Freeform = 0, Roadlike = 1 }
+    public enum SweepFrame { Freeform = 0 }
     public enum SweepBlend { Local = 0, Global = 1 }
-    public enum SweepMiter { None = 0, Trimmed = 1, Untrimmed = 2 }
+    public enum SweepMiter { None = 0 }
     public enum SweepRebuild { None = 0, Rebuild = 1, Refit = 2 }
     public enum ComponentIndexType { InvalidType = 0, BrepFace = 3 }
 
@@ -134,14 +134,6 @@ namespace Rhino.Geometry
             bool closed = IsSolid;
             if (n == 1 && !closed) return "surface, 1 face";
             return "brep, " + (closed ? "closed" : "open") + ", " + n + (n == 1 ? " face" : " faces");
-        }
-
-        /// <summary>The output mesh: two triangles per kept grid cell (degenerate ones left out).</summary>
-        internal Mesh ToMesh()
-        {
-            var m = new Mesh();
-            foreach (var f in Faces) m.Append(FaceMesh(f));
-            return m;
         }
 
         internal static Mesh FaceMesh(Surface f)

@@ -151,7 +151,7 @@ namespace Rhino.Geometry
     internal sealed class InsideTester
     {
         readonly double[] tri; readonly int nt;
-        readonly BoxAcc box; readonly double x0, y0, z0, x1, y1, z1;
+        readonly BoxAcc box;
         readonly int G;
         readonly List<int>[][] bins = new List<int>[3][];
         readonly double[] lo = new double[3], hi = new double[3];

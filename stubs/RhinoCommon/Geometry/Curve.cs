@@ -176,10 +176,8 @@ namespace Rhino.Geometry
 
         // ---- properties ----
         public bool IsClosed => Pts.Length > 2 && Pts[0] == Pts[Pts.Length - 1];
-        public bool IsValid => Pts.Length > 1 && Len > 0;
         public int Degree => Deg;
         public int SpanCount => Spans;
-        public int Dimension => 3;
         public Point3d PointAtStart => Pts.Length > 0 ? Pts[0] : Point3d.Unset;
         public Point3d PointAtEnd => Pts.Length > 0 ? Pts[Pts.Length - 1] : Point3d.Unset;
         public Vector3d TangentAtStart => TangentAtS(0);
@@ -191,8 +189,6 @@ namespace Rhino.Geometry
             get => Dom ?? new Interval(0, Len);
             set => Dom = value;
         }
-
-        public bool SetDomain(double t0, double t1) { Dom = new Interval(t0, t1); return true; }
 
         // ---- evaluation ----
         public double GetLength() => Len;
@@ -221,8 +217,6 @@ namespace Rhino.Geometry
             t = TFromS(bestS);
             return true;
         }
-
-        public Point3d ClosestPoint(Point3d testPoint) { ClosestPoint(testPoint, out double t); return PointAt(t); }
 
         /// <summary>Parameters of count equal arc-length divisions: count points on a closed curve; count+1
         /// (or count-1 without the ends) on an open one.</summary>
@@ -271,8 +265,6 @@ namespace Rhino.Geometry
             return true;
         }
 
-        public bool TryGetPlane(out Plane plane) => TryGetPlane(out plane, 1e-8 * Math.Max(1, GetBoundingBox(true).Diagonal.Length));
-
         public CurveOrientation ClosedCurveOrientation(Plane plane) => ClosedCurveOrientation(plane.ZAxis);
 
         public CurveOrientation ClosedCurveOrientation(Vector3d upDirection)
@@ -282,8 +274,6 @@ namespace Rhino.Geometry
             if (Math.Abs(d) < 1e-14) return CurveOrientation.Undefined;
             return d > 0 ? CurveOrientation.CounterClockwise : CurveOrientation.Clockwise;
         }
-
-        public CurveOrientation ClosedCurveOrientation() => ClosedCurveOrientation(Vector3d.ZAxis);
 
         /// <summary>True when the closed curve's samples lie on one circle (within 1e-6 relative) and no segment spans
         /// more than 1/16 of a turn (so a polygon inscribed in a circle, such as a rectangle, is not one).</summary>

@@ -20,7 +20,6 @@ namespace Rhino.Geometry
         internal virtual bool SameGeometry(GeometryBase other) => ReferenceEquals(this, other);
 
         public bool Translate(Vector3d translationVector) => Transform(Geometry.Transform.Translation(translationVector));
-        public bool Translate(double x, double y, double z) => Translate(new Vector3d(x, y, z));
         public bool Rotate(double angleRadians, Vector3d rotationAxis, Point3d rotationCenter) =>
             Transform(Geometry.Transform.Rotation(angleRadians, rotationAxis, rotationCenter));
         /// <summary>Uniform scale about the world origin.</summary>

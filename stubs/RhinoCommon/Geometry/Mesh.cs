@@ -42,8 +42,6 @@ namespace Rhino.Geometry
         public int Count => List.Count;
         public int AddFace(int vertex1, int vertex2, int vertex3) { List.Add(new MeshFace(vertex1, vertex2, vertex3)); return List.Count - 1; }
         public int AddFace(int vertex1, int vertex2, int vertex3, int vertex4) { List.Add(new MeshFace(vertex1, vertex2, vertex3, vertex4)); return List.Count - 1; }
-        public int AddFace(MeshFace face) { List.Add(face); return List.Count - 1; }
-        public MeshFace this[int index] { get => List[index]; set => List[index] = value; }
         public IEnumerator<MeshFace> GetEnumerator() => List.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => List.GetEnumerator();
     }
@@ -52,7 +50,6 @@ namespace Rhino.Geometry
     public class MeshingParameters
     {
         public static MeshingParameters QualityRenderMesh => new MeshingParameters();
-        public static MeshingParameters Default => new MeshingParameters();
     }
 
     public partial class Mesh : GeometryBase

@@ -43,9 +43,6 @@ namespace Rhino.Geometry
             SetShape(pts, pts, 1, Math.Max(1, pts.Length - 1), null);
         }
 
-        public int PointCount => Pts.Length;
-        public Point3d Point(int index) => Pts[index];
-
         public override GeometryBase Duplicate() => CopyInto(new PolylineCurve());
     }
 }

@@ -30,11 +30,6 @@ namespace Rhino.Geometry
         public Sphere(Point3d center, double radius) { Center = center; Radius = radius; }
         public Point3d Center { get; set; }
         public double Radius { get; set; }
-        public double Diameter => 2 * Radius;
-        public bool IsValid => Center.IsValid && Radius > 0;
-        public BoundingBox BoundingBox => new BoundingBox(
-            new Point3d(Center.X - Radius, Center.Y - Radius, Center.Z - Radius),
-            new Point3d(Center.X + Radius, Center.Y + Radius, Center.Z + Radius));
 
         /// <summary>u around the world Z axis (0..2pi), v from the south pole to the north pole (-pi/2..pi/2).</summary>
         public NurbsSurface ToNurbsSurface()
@@ -77,7 +72,6 @@ namespace Rhino.Geometry
             get { var p = BaseCircle.Plane; p.Origin = BaseCircle.Center; return p; }
         }
         public double Radius => BaseCircle.Diameter / 2;
-        public double TotalHeight => Height2 - Height1;
 
         /// <summary>Side wall (rows along the height) and the caps asked for.</summary>
         public Brep ToBrep(bool capBottom, bool capTop)
@@ -108,7 +102,6 @@ namespace Rhino.Geometry
         public Plane Plane { get; set; }
         public double Height { get; set; }
         public double Radius { get; set; }
-        public Point3d ApexPoint => Plane.Origin;
         public Point3d BasePoint => SrfMath.Add(Plane.Origin, SrfMath.Mul(SrfMath.Unit(Plane.ZAxis), Height));
 
         /// <summary>Side rows from the base circle up to the apex; a flat cap on the base when asked.</summary>

@@ -20,10 +20,6 @@ namespace Rhino.Geometry
         internal Point3d P(int i, int j) => Pts[i + Nu * j];
         internal int CellCount => (Nu - 1) * (Nv - 1);
         internal bool Kept(int cell) => Removed == null || !Removed[cell];
-        internal bool HasKeptCells
-        {
-            get { for (int c = 0; c < CellCount; c++) if (Kept(c)) return true; return false; }
-        }
 
         internal void SetGrid(int nu, int nv, Point3d[] pts)
         {
@@ -53,8 +49,6 @@ namespace Rhino.Geometry
                 Removed = nr;
             }
         }
-
-        public Interval Domain(int direction) => direction == 0 ? new Interval(U0, U1) : new Interval(V0, V1);
 
         double NormU(double u) => U1 == U0 ? 0 : (u - U0) / (U1 - U0);
         double NormV(double v) => V1 == V0 ? 0 : (v - V0) / (V1 - V0);
@@ -303,9 +297,7 @@ namespace Rhino.Geometry
             if (p.Y < y0) y0 = p.Y; if (p.Y > y1) y1 = p.Y;
             if (p.Z < z0) z0 = p.Z; if (p.Z > z1) z1 = p.Z;
         }
-        public bool Any => any;
         public BoundingBox ToBox() => any ? new BoundingBox(new Point3d(x0, y0, z0), new Point3d(x1, y1, z1)) : BoundingBox.Empty;
-        public double Diagonal => any ? Math.Sqrt((x1 - x0) * (x1 - x0) + (y1 - y0) * (y1 - y0) + (z1 - z0) * (z1 - z0)) : 0;
     }
 
     /// <summary>Grid construction helpers.</summary>
