@@ -5,7 +5,7 @@ namespace Rhino.Commands
 {
     public enum Result { Success, Cancel, Nothing, Failure }
 
-    public enum RunMode { Interactive, Scripted }
+    public enum RunMode { Interactive }
 
     public abstract class Command
     {

@@ -13,15 +13,13 @@ namespace Rhino.DocObjects
     public enum ObjectType
     {
         None = 0,
-        Point = 1,
         Curve = 4,
         Surface = 8,
         Brep = 16,
         Mesh = 32,
         Extrusion = 64,
         SubD = 128,
-        PolysrfFilter = 256,
-        AnyObject = 0x7fffffff
+        PolysrfFilter = 256
     }
 
     public enum ObjectColorSource { ColorFromLayer, ColorFromObject }
@@ -45,8 +43,6 @@ namespace Rhino.DocObjects
             UserStrings[key] = value;
             return true;
         }
-
-        public string GetUserString(string key) => UserStrings.TryGetValue(key, out var value) ? value : null;
 
         internal ObjectAttributes Duplicate()
         {

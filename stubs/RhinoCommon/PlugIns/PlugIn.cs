@@ -7,7 +7,7 @@ namespace Rhino.PlugIns
 {
     public enum PlugInLoadTime { Disabled, AtStartup, WhenNeeded }
 
-    public enum LoadReturnCode { Success, ErrorShowDialog, ErrorNoDialog }
+    public enum LoadReturnCode { Success }
 
     public class PlugIn
     {

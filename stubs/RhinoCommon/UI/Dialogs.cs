@@ -5,7 +5,7 @@ using Rhino.Input;
 
 namespace Rhino.UI
 {
-    public enum ShowMessageButton { OK, OKCancel, YesNo, YesNoCancel }
+    public enum ShowMessageButton { OK, YesNo }
 
     public enum ShowMessageIcon { None, Error, Question, Warning, Information, Stop }
 

@@ -31,7 +31,6 @@ namespace Rhino.Input.Custom
         string prompt = "";
         bool acceptNothing, acceptNumber, acceptZero = true, acceptString;
         double number;
-        string text;
         CommandLineOption option;
         Result commandResult = Result.Success;
 
@@ -50,8 +49,6 @@ namespace Rhino.Input.Custom
         }
 
         public void AcceptString(bool enable) => acceptString = enable;
-
-        public void ClearCommandOptions() => options.Clear();
 
         int AddOption(Entry entry)
         {
@@ -72,8 +69,6 @@ namespace Rhino.Input.Custom
             AddOption(new Entry { Name = englishName, Integer = intValue });
 
         public double Number() => number;
-
-        public string StringResult() => text;
 
         public CommandLineOption Option() => option;
 
@@ -123,7 +118,6 @@ namespace Rhino.Input.Custom
                 }
                 if (refusal == null && acceptString)
                 {
-                    text = line;
                     return GetResult.String;
                 }
                 Console.WriteLine(refusal ?? "Unknown input: " + line);
