@@ -1,4 +1,4 @@
-// The few built-in commands of the host that make input objects for the plug-ins' commands.
+// Part of the stand-in for Rhino itself (see Program.cs): the few built-in commands that make input objects for the plug-ins.
 using System;
 using System.Globalization;
 using System.Linq;
