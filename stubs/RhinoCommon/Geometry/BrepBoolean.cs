@@ -381,8 +381,7 @@ namespace Rhino.Geometry
             if (list == null || list.Count == 0) return null;
             if (list.Count == 1) return new[] { list[0].DuplicateBrep() };
             if (!list.All(b => b.IsSolid)) return JoinBreps(list, tolerance);
-            var soups = list.Select(b => new CellSoup(b)).ToList();
-            var testers = soups.Select(s => new InsideTester(s)).ToList();
+            var (soups, testers) = Soups(list);
             var keep = new List<bool[]>();
             for (int i = 0; i < soups.Count; i++)
             {
@@ -398,6 +397,13 @@ namespace Rhino.Geometry
             return res.Count == 0 ? null : res.ToArray();
         }
 
+        /// <summary>Each brep's cells, and the inside test against them.</summary>
+        static (List<CellSoup>, List<InsideTester>) Soups(List<Brep> breps)
+        {
+            var soups = breps.Select(b => new CellSoup(b)).ToList();
+            return (soups, soups.Select(s => new InsideTester(s)).ToList());
+        }
+
         public static Brep[] CreateBooleanDifference(Brep firstBrep, Brep secondBrep, double tolerance)
         {
             if (!Usable(firstBrep) || !Usable(secondBrep)) return null;
@@ -409,8 +415,7 @@ namespace Rhino.Geometry
             var A = firstSet?.Where(Usable).ToList(); var B = secondSet?.Where(Usable).ToList();
             if (A == null || B == null || A.Count == 0) return null;
             var result = new List<Brep>();
-            var bs = B.Select(b => new CellSoup(b)).ToList();
-            var bt = bs.Select(s => new InsideTester(s)).ToList();
+            var (bs, bt) = Soups(B);
             foreach (var a in A) result.AddRange(Difference(a, bs, bt));
             return result.ToArray();
         }
@@ -440,8 +445,7 @@ namespace Rhino.Geometry
         {
             var A = firstSet?.Where(Usable).ToList(); var B = secondSet?.Where(Usable).ToList();
             if (A == null || B == null || A.Count == 0 || B.Count == 0) return null;
-            var bs = B.Select(b => new CellSoup(b)).ToList();
-            var bt = bs.Select(s => new InsideTester(s)).ToList();
+            var (bs, bt) = Soups(B);
             var result = new List<Brep>();
             foreach (var a in A)
             {
@@ -469,8 +473,7 @@ namespace Rhino.Geometry
         {
             var A = firstSet?.Where(Usable).ToList(); var B = secondSet?.Where(Usable).ToList();
             if (A == null || B == null || A.Count == 0) return null;
-            var bs = B.Select(b => new CellSoup(b)).ToList();
-            var bt = bs.Select(s => new InsideTester(s)).ToList();
+            var (bs, bt) = Soups(B);
             var result = new List<Brep>();
             foreach (var a in A)
             {
