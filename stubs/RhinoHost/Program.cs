@@ -24,8 +24,9 @@ namespace RhinoHost
         {
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-            // Rhino's packages folder, made with the very expression the licence check uses.
-            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\McNeel\Rhinoceros\packages");
+            // Rhino's packages folder, made with the very expression the licence check uses; ApplicationData
+            // is made first, as .NET gives an empty path for one that does not exist.
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create) + @"\McNeel\Rhinoceros\packages");
             // And its Desktop folder, where the licence check writes a licence request.
             Environment.GetFolderPath(Environment.SpecialFolder.Desktop, Environment.SpecialFolderOption.Create);
 

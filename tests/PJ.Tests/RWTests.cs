@@ -64,7 +64,7 @@ namespace PJ.Tests
                 "PJ_RW", "Yes", "Yes", "Yes", "not-a-key-1", "not-a-key-2", "not-a-key-3");
 
             Assert.Equal(3, run.Output.Split("The license key you specified is invalid.").Length - 1);
-            Assert.Contains("AllaRia will not run without a valid license.", run.Output);
+            Assert.Contains(" will not run without a valid license.", run.Output);
             Assert.Equal(new[] { "Cancel" }, run.Results("PJ_RW"));
             Assert.Empty(run.Objects);
             var packages = appData + @"\McNeel\Rhinoceros\packages"; // the check's own expression

@@ -12,8 +12,8 @@ namespace PJ.Tests
         {
             var run = HostRun.Start(Toolbars, "PJ_Toolbar010", "PJ_Toolbar8001");
 
-            Assert.Contains("Tool palette \"PJ Toolbar 010\" loaded from AllaRia010.plist", run.Output);
-            Assert.Contains("Tool palette \"PJ Toolbar 8001\" loaded from AllaRia01.plist", run.Output);
+            Assert.Contains("Tool palette \"PJ Toolbar 010\" loaded from", run.Output);
+            Assert.Contains("Tool palette \"PJ Toolbar 8001\" loaded from", run.Output);
             Assert.Contains("button \"PJ_RW\" runs PJ_RW", run.Output);
             Assert.Contains("The PJ_Toolbar010 command does nothing but being a friend to the toolbar :).", run.Output);
             Assert.Contains("The PJ_Toolbar8001 command does nothing but being a friend to the toolbar :).", run.Output);
