@@ -53,6 +53,8 @@ namespace Rhino.DocObjects
 
         public int HistoryVersion => record.Version;
 
+        public RhinoDoc Document => doc;
+
         public ReplayHistoryResult[] Results { get; } = { new ReplayHistoryResult() };
 
         public ObjRef GetRhinoObjRef(int id) => record.Inputs.TryGetValue(id, out var guid) ? new ObjRef(doc, guid) : null;

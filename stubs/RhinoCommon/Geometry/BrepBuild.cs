@@ -2,7 +2,7 @@
 // Approximate, and plain: curves are sampled at equal normalised lengths (closed 128 segments, open 64);
 // a loft joins the samples of consecutive curves with straight rows (every loft type is straight); a
 // one-rail sweep carries each shape along the rail in parallel-transported frames and blends linearly
-// between shapes; a two-rail sweep scales and turns each shape so its ends sit on the two rails; a pipe is
+// between shapes (a rail of no length gives none); a two-rail sweep scales and turns each shape so its ends sit on the two rails; a pipe is
 // a ring of 64 points around the rail with its radius interpolated linearly. Start/end points, rebuild,
 // refit, blend and miter options are taken but have no effect.
 using System;
@@ -118,7 +118,7 @@ namespace Rhino.Geometry
             double tolerance, SweepRebuild rebuildType, int rebuildPointCount, double refitTolerance)
         {
             var sh = shapes?.Where(c => c != null).ToList();
-            if (rail == null || sh == null || sh.Count == 0) return new Brep[0];
+            if (rail == null || rail.GetLength() == 0 || sh == null || sh.Count == 0) return new Brep[0];
             int rs = GridBuild.Segs(rail);
             var R = GridBuild.Sample(rail, rs);
             bool railClosed = rail.IsClosed;

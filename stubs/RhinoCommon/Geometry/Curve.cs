@@ -192,6 +192,7 @@ namespace Rhino.Geometry
 
         // ---- evaluation ----
         public double GetLength() => Len;
+        public double GetLength(Interval subdomain) => Math.Abs(SFromT(subdomain.T1) - SFromT(subdomain.T0));
         public Point3d PointAt(double t) => PointAtS(SFromT(t));
         public Vector3d TangentAt(double t) => TangentAtS(SFromT(t));
         /// <summary>Point at an arc length from the start (independent of Domain).</summary>

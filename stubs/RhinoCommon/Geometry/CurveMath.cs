@@ -157,7 +157,8 @@ namespace Rhino.Geometry
 
         /// <summary>Polyline offset. Gentle vertices (turn under 15°) move by d along the bisector (exact for the
         /// samples of a circle); sharper ones get a miter (Sharp/None), a chord (Chamfer) or an arc (Round/Smooth)
-        /// on their outer side.</summary>
+        /// on their outer side. Null when no segment midpoint of a closed curve's offset lies at the distance
+        /// from it (an inward offset past its middle turns inside out).</summary>
         internal static NurbsCurve OffsetCurve(Curve c, Vector3d normal, double distance, CurveOffsetCornerStyle style)
         {
             Vector3d nz = normal; if (!nz.Unitize()) return null;
@@ -232,6 +233,8 @@ namespace Rhino.Geometry
                 }
             }
             if (closed) { brk.Add(outPts.Count); outPts.Add(outPts[0]); }
+            if (closed && Enumerable.Range(0, outPts.Count - 1).Select(i => outPts[i] + (outPts[i + 1] - outPts[i]) * 0.5)
+                    .All(q => c.ClosestPoint(q, out double s) && c.PointAt(s).DistanceTo(q) < Math.Abs(d) * 0.9)) return null;
             int spans = c.Deg == 1 ? Math.Max(1, brk.Distinct().Count() - 1) : c.Spans + 2 * arcs;
             Point3d[] ctrl = c.Deg == 1 ? brk.Distinct().Select(b => outPts[b]).ToArray() : (Point3d[])c.Ctrl.Clone();
             return Curve.Make(outPts, ctrl, c.Deg, spans, brk);

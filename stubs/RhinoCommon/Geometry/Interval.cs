@@ -12,6 +12,8 @@ namespace Rhino.Geometry
 
         public double Length => T1 - T0;
 
+        public double NormalizedParameterAt(double intervalParameter) => (intervalParameter - T0) / (T1 - T0);
+
         public static bool operator ==(Interval a, Interval b) => a.T0 == b.T0 && a.T1 == b.T1;
         public static bool operator !=(Interval a, Interval b) => !(a == b);
         public bool Equals(Interval other) => this == other;
