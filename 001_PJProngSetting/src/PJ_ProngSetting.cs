@@ -194,9 +194,9 @@ namespace PJ_ProngSetting
 
                     // Only the first piece of each pipe is kept.
                     Brep[] middleRailBrep = Brep.CreatePipe(topCrv, midDiamVal / 2, true, PipeCapMode.None, true, doc.ModelAbsoluteTolerance, doc.ModelAngleToleranceRadians);
-                    breps.Add(middleRailBrep[0]);
+                    if (middleRailBrep.Length > 0) breps.Add(middleRailBrep[0]);
                     middleRailBrep = Brep.CreatePipe(bottomCrv, bottomDiamVal / 2, true, PipeCapMode.None, true, doc.ModelAbsoluteTolerance, doc.ModelAngleToleranceRadians);
-                    breps.Add(middleRailBrep[0]);
+                    if (middleRailBrep.Length > 0) breps.Add(middleRailBrep[0]);
                 }
 
                 // The other types build a solid bezel band between an upper and a lower outline.
@@ -229,9 +229,10 @@ namespace PJ_ProngSetting
                     // of one solid wall.
                     Extrusion middleSplitter = Extrusion.Create(bottomRailCrv, -(coneDepthVal - (coneDepthVal * midHeigthVal - midDiamVal / 2 + midDiamVal + bottomDiamVal / 2)), true);
                     // Inward offsets by the rail diameters give the inner wall of the band. Only
-                    // the first offset curve is used.
-                    Curve topOffset = topCrv.Offset(mainPlane, -midDiamVal, doc.ModelAbsoluteTolerance, CurveOffsetCornerStyle.Smooth)[0];
-                    Curve bottomOffset = bottomCrv.Offset(mainPlane, -bottomDiamVal, doc.ModelAbsoluteTolerance, CurveOffsetCornerStyle.Smooth)[0];
+                    // the first offset curve is used; an outline too small for them ends the command.
+                    Curve topOffset = topCrv.Offset(mainPlane, -midDiamVal, doc.ModelAbsoluteTolerance, CurveOffsetCornerStyle.Smooth)?[0];
+                    Curve bottomOffset = bottomCrv.Offset(mainPlane, -bottomDiamVal, doc.ModelAbsoluteTolerance, CurveOffsetCornerStyle.Smooth)?[0];
+                    if (topOffset == null || bottomOffset == null) return Result.Failure;
 
                     // Arched walls sweep along a degree 2 curve through a point halfway down.
                     // Straight walls loft the four outlines directly.
@@ -295,25 +296,28 @@ namespace PJ_ProngSetting
                 double prongDistExtra = crvExtra.GetLength() / prongNumVal;
                 double prongPointDistExtra = prongDistExtra / 2;
 
-                // With the domain set to 0..1, the picked parameter is used as a fraction of both
+                // The share of the length up to the picked point is used as a fraction of both
                 // lengths to move the first prong. The toggle is cleared so the pick is asked only
-                // once.
+                // once; a cancelled pick leaves the prongs where they were.
                 if (setProngVal)
                 {
                     GetPoint gpt = new GetPoint();
                     gpt.SetCommandPrompt("Pick point on curve to set prong.");
                     gpt.Constrain(crv, false);
-                    gpt.Get();
-                    Point3d pt = gpt.Point();
-                    Curve swapCrv = crv.DuplicateCurve();
-                    swapCrv.Domain = new Interval(0, 1);
+                    if (gpt.Get() == GetResult.Point)
+                    {
+                        Point3d pt = gpt.Point();
+                        Curve swapCrv = crv.DuplicateCurve();
+                        swapCrv.Domain = new Interval(0, 1);
 
-                    bool tp = swapCrv.ClosestPoint(pt, out double t);
-                    prongPointDist = crv.GetLength() * t;
-                    prongPointDistExtra = crvExtra.GetLength() * t;
-                    setProngVal = false;
-                    optionSetProng.CurrentValue = false;
-                    RhinoApp.WriteLine(t.ToString());
+                        bool tp = swapCrv.ClosestPoint(pt, out double t);
+                        t = swapCrv.GetLength(new Interval(0, t)) / swapCrv.GetLength();
+                        prongPointDist = crv.GetLength() * t;
+                        prongPointDistExtra = crvExtra.GetLength() * t;
+                        setProngVal = false;
+                        optionSetProng.CurrentValue = false;
+                        RhinoApp.WriteLine(t.ToString());
+                    }
                 }
 
                 // ProngCap toggle: true gives round caps, false gives flat caps.
@@ -426,10 +430,15 @@ namespace PJ_ProngSetting
                     }
                     Brep[] prongsIntersectedWGem = Brep.CreateBooleanIntersection(joinedGemstone, prongs, doc.ModelAbsoluteTolerance);
 
-                    foreach (Brep brp in prongsIntersectedWGem)
+                    // If the intersection returns null, the uncut prongs are kept, as the band above.
+                    if (prongsIntersectedWGem != null)
                     {
-                        breps.Add(brp);
+                        foreach (Brep brp in prongsIntersectedWGem)
+                        {
+                            breps.Add(brp);
+                        }
                     }
+                    else breps.AddRange(prongs);
 
                 }
                 else
@@ -465,14 +474,14 @@ namespace PJ_ProngSetting
                                 Curve[] joined = Curve.JoinCurves(new Curve[] { connect, topConnect }, doc.ModelAbsoluteTolerance);
                                 if (joined != null) connect = joined[0];
                                 connect.ClosestPoint(prongCrvPt, out double t1);
-                                // Dividing the parameter by the length turns it into the 0..1
-                                // fraction the radius list expects.
-                                double tt = t1 / connect.GetLength();
+                                // The parameter normalised over the domain is the 0..1 fraction the
+                                // radius list expects.
+                                double tt = connect.Domain.NormalizedParameterAt(t1);
                                 t = new double[] { 0, tt, 1 };
                                 diams = new double[] { prongSizeTopVal / 2, prongSizeTopVal / 2, prongSizeBottomVal / 2 };
                             }
                             Brep[] prongBrep = Brep.CreatePipe(connect, t, diams, true, capMode, true, doc.ModelAbsoluteTolerance, doc.ModelAngleToleranceRadians);
-                            breps.Add(prongBrep[0]);
+                            if (prongBrep.Length > 0) breps.Add(prongBrep[0]);
                         }
                         else if (archedVal)
                         {
@@ -489,13 +498,13 @@ namespace PJ_ProngSetting
                                 Curve[] joined = Curve.JoinCurves(new Curve[] { topConnect, connect}, doc.ModelAbsoluteTolerance);
                                 if (joined.Length != 0) connect = joined[0];
                                 connect.ClosestPoint(prongCrvPt, out double t1);
-                                double tt = t1 / connect.GetLength();
+                                double tt = connect.Domain.NormalizedParameterAt(t1);
                                 t = new double[] { 0, tt, 1 };
                                 diams = new double[] { prongSizeTopVal / 2, prongSizeTopVal / 2, prongSizeBottomVal / 2 };
                             }
                             
                             Brep[] prongBrep = Brep.CreatePipe(connect, t, diams, true, capMode, true, doc.ModelAbsoluteTolerance, doc.ModelAngleToleranceRadians);
-                            breps.Add(prongBrep[0]);
+                            if (prongBrep.Length > 0) breps.Add(prongBrep[0]);
                         }
                         prongPointDist += prongDist;
                         prongPointDistExtra += prongDistExtra;
@@ -551,10 +560,11 @@ namespace PJ_ProngSetting
                     doc.Objects.Delete(i, true);
                 }
 
-                // Esc ends the loop only after the preview objects have been deleted above.
+                // Esc ends the command with Cancel only after the preview objects have been deleted
+                // above.
                 if (res == GetResult.Cancel)
                 {
-                    break;
+                    return Result.Cancel;
                 }
 
                 // Flipping turns both the plane normal and the curve direction. This reverses the

@@ -52,5 +52,25 @@ namespace PJ.Tests
                 Assert.Equal(0.6, onY.Max[2], 0.05);
             }
         }
+
+        [Fact]
+        public void OutlineTooSmallForTheBandEndsWithFailure()
+        {
+            // Radius 1: the band's inward offset by the middle rail diameter 1.5 has no curve.
+            var run = HostRun.Start(new[] { "001_PJProngSetting" }, "PJ_ProngSetting", "No", "2", "Type=Round_Angular", "");
+
+            Assert.Equal(new[] { "Failure" }, run.Results("PJ_ProngSetting"));
+            Assert.Empty(run.Objects);
+        }
+
+        [Fact]
+        public void AngularWithNoProngsKeepsTheBand()
+        {
+            // No prongs to intersect with the shell: the intersection gives null and only the band is left.
+            var run = HostRun.Start(new[] { "001_PJProngSetting" }, "PJ_ProngSetting", "No", "6", "Type=Angular", "ProngNumber=0", "");
+
+            Assert.Equal(new[] { "Success" }, run.Results("PJ_ProngSetting"));
+            Assert.Equal(2, run.Objects.Count);
+        }
     }
 }
