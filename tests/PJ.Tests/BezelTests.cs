@@ -41,5 +41,15 @@ namespace PJ.Tests
             Near(new[] { -0.8, -0.8, 0 }, run.Objects[3].Min);
             Near(new[] { 6.8, 4.8, 0.7 }, run.Objects[3].Max);
         }
+
+        [Fact]
+        public void DiameterTooSmallForTheWallEndsWithFailure()
+        {
+            // Radius 0.3: the wall's inward offset by 0.4 has no curve.
+            var run = HostRun.Start(new[] { "002_PJBezel" }, "PJ_Bezel", "No", "0.6", "");
+
+            Assert.Equal(new[] { "Failure" }, run.Results("PJ_Bezel"));
+            Assert.Empty(run.Objects);
+        }
     }
 }

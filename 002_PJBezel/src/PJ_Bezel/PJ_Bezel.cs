@@ -219,8 +219,10 @@ namespace PJ_Bezel
 
                 //wall
                 offsetCrv = curve.Offset(plane, distVal - wallVal, doc.ModelAbsoluteTolerance, offsetCorner[cornerIndex]);
+                if (offsetCrv == null) return Result.Failure;
                 offsetMaster = offsetCrv[0];
                 offsetCrvTopResult = offsetCone.Offset(plane, -wallVal, doc.ModelAbsoluteTolerance, offsetCorner[cornerIndex]);
+                if (offsetCrvTopResult == null) return Result.Failure;
                 offsetCone = offsetCrvTopResult[0];
 
                 crvStartPnt = offsetMaster.PointAtStart;
@@ -366,7 +368,7 @@ namespace PJ_Bezel
 
                 if (res == GetResult.Cancel)
                 {
-                    break;
+                    return Result.Cancel;
                 }
 
                 if (flipCurveValue)
