@@ -42,5 +42,17 @@ namespace PJ.Tests
             Assert.Equal(new[] { -5.0, -0.5, -3.0 }, box.Min);
             Assert.Equal(new[] { 5.0, 0.5, 3.0 }, box.Max);
         }
+
+        [Fact]
+        public void ShortHingeTakesTheBondCutterAlone()
+        {
+            // A hinge of length 2 leaves the box in one piece around the barrel, so the classic cutter
+            // fails after its first part and the bond cutter builds the hinge instead.
+            var run = HostRun.Start(Hinge, "Box -5,-0.5,-3 5,0.5,3", "PJ_Hinge", "No", "-1,0,0", "1,0,0", "2", "1", "0.3", "#1");
+
+            Assert.Equal(new[] { "Success" }, run.Results("PJ_Hinge"));
+            Assert.Equal(4, run.Objects.Count);
+            Assert.DoesNotContain(run.Objects, o => o.SizeX > 9 && o.Line.Contains("colour DarkSeaGreen"));
+        }
     }
 }

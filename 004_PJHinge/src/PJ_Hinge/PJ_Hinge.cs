@@ -98,7 +98,7 @@ namespace PJ_Hinge
 
             }
             // Cancel command
-            else if (pointresult1 == GetResult.Cancel)
+            else
             {
                 return Result.Failure;
             }
@@ -121,7 +121,7 @@ namespace PJ_Hinge
                 pt2 = getPoint2.Point();
             }
 
-            else if (pointresult2 == GetResult.Cancel)
+            else
             {
                 return Result.Failure;
             }
@@ -305,7 +305,8 @@ namespace PJ_Hinge
             Brep[] breps = { brepCutter };
 
 
-            // Classic cutter
+            // Classic cutter; the first part it adds is removed again if the bond cutter takes over
+            Guid hingePart1 = Guid.Empty;
             try
             {
                 // Hinge Part 1
@@ -332,7 +333,7 @@ namespace PJ_Hinge
                 attr.ObjectColor = Color.DarkSeaGreen;
                 attr.ColorSource = ObjectColorSource.ColorFromObject;
 
-                doc.Objects.AddBrep(deletedDifferences[0], attr);
+                hingePart1 = doc.Objects.AddBrep(deletedDifferences[0], attr);
 
                 // Hinge pin 
 
@@ -353,6 +354,7 @@ namespace PJ_Hinge
             catch
             {
                 // Bond cutter
+                doc.Objects.Delete(hingePart1, true);
                 Brep[] commonWithBrepCutter = Brep.CreateBooleanSplit(brepCutter, refBrep1, doc.ModelAbsoluteTolerance);
                 Brep[] subResult1 = Brep.CreateBooleanDifference(commonWithBrepCutter[0], pinsCutBrep, doc.ModelAbsoluteTolerance);
                 Brep[] splitRefBrep1 = Brep.CreateBooleanSplit(subResult1[0], refBrep2, doc.ModelAbsoluteTolerance);
