@@ -39,5 +39,17 @@ namespace PJ.Tests
             Assert.InRange(curve.Min[2], 0.9, 1.6);
             Assert.InRange(curve.Max[2], 1.0, 1.65);
         }
+
+        [Fact]
+        public void ChosenDegreeHoldsForThreePointsAndLaterRuns()
+        {
+            var run = HostRun.Start(new[] { "005_PJInterpoCrvOnPoly" }, "Box 0,0,0 10,10,2",
+                "PJ_InterpoCrvOnPoly", "No", "#1", "Degree=1", "1,1,2", "3,4,2", "6,2,2", "",
+                "PJ_InterpoCrvOnPoly", "#1", "1,1,2", "3,4,2", "6,2,2", "9,5,2", "");
+
+            Assert.Equal(new[] { "Success", "Success" }, run.Results("PJ_InterpoCrvOnPoly"));
+            Assert.StartsWith("curve, open, degree 1", run.Objects[1].Description);
+            Assert.StartsWith("curve, open, degree 1", run.Objects[2].Description);
+        }
     }
 }

@@ -49,7 +49,7 @@ namespace PJ_InterpoCrvOnPoly
             // Create NurbsCurve and PolylineCurve
             int dg = intDegree;
             if (listWithCursor.Count < 3) dg = 1;
-            else if (listWithCursor.Count < 4) dg = 2;
+            else if (listWithCursor.Count < 4) dg = Math.Min(dg, 2);
 
             NurbsCurve nC = NurbsCurve.Create(boolClose, dg, listWithCursor);
             if (nC is null)
@@ -172,14 +172,16 @@ namespace PJ_InterpoCrvOnPoly
                 }
             }
 
-            if (pList.Count < 3) intDegree = 1;
-            else if (pList.Count < 4) intDegree = 2;
+            // Few points lower the degree of this curve only; the chosen degree is kept
+            int dg = intDegree;
+            if (pList.Count < 3) dg = 1;
+            else if (pList.Count < 4) dg = Math.Min(dg, 2);
 
             // Construct the Curve to be added to the doc
-            NurbsCurve nC = NurbsCurve.Create(boolClose, intDegree, pList);
+            NurbsCurve nC = NurbsCurve.Create(boolClose, dg, pList);
             var pLC = nC is null ? null : mesh.PullCurve(nC, doc.ModelAbsoluteTolerance);
             //// Rebuild the PolylineCurve to create a nurbscurve
-            nC = pLC?.Rebuild(intNP, intDegree, false);
+            nC = pLC?.Rebuild(intNP, dg, false);
 
             if (nC is not null)
                 doc.Objects.AddCurve(nC);
