@@ -20,5 +20,17 @@ namespace PJ.Tests
             Assert.Equal(new[] { -3.0, -3, -2.58 }, gem.Min);
             Assert.Equal(new[] { 3.0, 3, 0.96 }, gem.Max);
         }
+
+        [Fact]
+        public void OutlineTooThinForTheTableGetsNoStone()
+        {
+            // The 10 x 1 rectangle's table offset passes its middle; the circle still gets its stone.
+            var run = HostRun.Start(new[] { "006_PJSimpleGem" },
+                "Polyline 0,0,0 10,0,0 10,1,0 0,1,0 0,0,0", "Circle 20,0,0 3", "PJ_SimpleGem", "No", "#1 #2", "");
+
+            Assert.Equal(new[] { "Success" }, run.Results("PJ_SimpleGem"));
+            Assert.Equal(3, run.Objects.Count);
+            Assert.Equal(new[] { 17.0, -3, -2.58 }, run.Objects[2].Min);
+        }
     }
 }

@@ -138,11 +138,13 @@ namespace PJ_SimpleGem
 
           //Create table and generate profile
           Curve[] tableArr = gemCurves[i].Offset(crvPlane, -(gemDiams[i] / 3.0) * (100.0 - rndmTable) / 100.0, tolerance, Rhino.Geometry.CurveOffsetCornerStyle.Sharp);
+          if (tableArr == null) continue; // no stone where the outline cannot be offset
           Transform crownXY = Transform.Translation(crvPlane.Normal * gemDiams[i] * rndmCrown / 100.0);
           tableArr[0].Transform(crownXY);
 
           double insetFactor = (double)rndmPavilionFatness * 0.4 + 60.0;
           Curve[] inset = gemCurves[i].Offset(crvPlane, -(gemDiams[i] / 3.0) * (insetFactor - 99.0) * -1.0 / 100.0, tolerance, Rhino.Geometry.CurveOffsetCornerStyle.Sharp);
+          if (inset == null) continue;
           Transform inset_xy = Transform.Translation(crvPlane.Normal * -1.0 * (gemDiams[i] * rndmPavilion / 100.0 / 3.0));
           inset[0].Transform(inset_xy);
           Transform zDown = Transform.Translation(crvPlane.Normal * -1.0 * (gemDiams[i] * rndmPavilion / 100.0));
@@ -168,6 +170,7 @@ namespace PJ_SimpleGem
           Guid gemId = doc.Objects.AddBrep(capped_arr);
           Rhino.DocObjects.RhinoObject gem = doc.Objects.FindId(gemId);
           gem.Attributes.SetUserString("type", "stonesimple");
+          gem.CommitChanges();
           guids.Add(gemId);
 
         }
@@ -240,7 +243,7 @@ namespace PJ_SimpleGem
         // Cancel the command, generated stones are deleted
         if (res == Rhino.Input.GetResult.Cancel)
         {
-          break;
+          return Rhino.Commands.Result.Cancel;
         }
 
       } // while true
