@@ -44,5 +44,15 @@ namespace PJ.Tests
             Assert.StartsWith("brep, closed", prong.Description);
             AssertBox(prong, 0, -1, 0, 2.725, 1, 6, 0.05);
         }
+
+        [Fact]
+        public void EndPointOnTheStartPointEndsWithFailure()
+        {
+            // The rail has no length, so the sweep gives no prong.
+            var run = HostRun.Start(VProng, "PJ_VProng", "No", "0,0,5", "1.45,0,5", "0,0,5", "0.725,0,5");
+
+            Assert.Equal(new[] { "Failure" }, run.Results("PJ_VProng"));
+            Assert.DoesNotContain(run.Objects, o => o.Description.StartsWith("brep"));
+        }
     }
 }

@@ -85,6 +85,7 @@ namespace PJ_VProng
 
             if (!ReadHistory(replay, ref objref0, ref objref1, ref objref2))
                 return false;
+            tolerance = replay.Document.ModelAbsoluteTolerance;
 
             Curve crv1 = objref0.Curve();
             if (crv1 == null)
@@ -99,6 +100,8 @@ namespace PJ_VProng
             Brep[] tm = Brep.CreateFromSweep(crv2, new Curve[] { crv1, crv3 }, Point3d.Unset,
                 Point3d.Unset, SweepFrame.Freeform, Vector3d.Unset, false,
                 SweepBlend.Global, SweepMiter.None, tolerance, SweepRebuild.Refit, 0, tolerance);
+            if (tm == null || tm.Length == 0)
+                return false;
             Brep km = tm[0];
             Brep ff = km.CapPlanarHoles(tolerance);
             replay.Results[0].UpdateToBrep(ff, null);
@@ -219,7 +222,7 @@ namespace PJ_VProng
             Point3d point3 = gp3.Point();
             Point3d mid1 = point1; 
             mid1.Z -=(point1.Z - point3.Z) / 2;
-            if (bendVal < 1)
+            if (bendVal != 1)
             {
                 Point3d mid2 = point3;
                 mid2.Z = point1.Z;
@@ -269,6 +272,8 @@ namespace PJ_VProng
             Brep[] tt = Brep.CreateFromSweep(rail, new Curve[] { c, c4 }, Point3d.Unset,
                 Point3d.Unset, SweepFrame.Freeform, Vector3d.Unset, false,
                 SweepBlend.Global, SweepMiter.None, doc.ModelAbsoluteTolerance, SweepRebuild.Refit, 0, doc.ModelAbsoluteTolerance);
+            if (tt == null || tt.Length == 0)
+                return Result.Failure;
             Brep ss = tt[0];
             Brep ss1 = ss.CapPlanarHoles(doc.ModelAbsoluteTolerance);
 
