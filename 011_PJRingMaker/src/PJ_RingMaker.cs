@@ -410,10 +410,12 @@ namespace PJ_RingMaker
                 {
                     xx = pPt.Option().CurrentListOptionIndex;
                     toggleHistory = refRemoveBool.CurrentValue;
-                    // Undo removes the last placed profile and its entries in all three parallel
-                    // lists. Those lists must stay index-aligned for the sweep ordering.
+                    // Undo removes the last placed profile, its id and its entries in all three
+                    // parallel lists. Those lists must stay index-aligned for the sweep ordering.
                     if (toggleHistory && selPt.Count != 0)
                     {
+                        geomId = guidDelList[guidDelList.Count - 1];
+                        guidDelList.RemoveAt(guidDelList.Count - 1);
                         var objrr2 = new ObjRef(doc, geomId);
                         RhinoObject obj2 = objrr2.Object();
                         doc.Objects.Delete(obj2);
@@ -421,6 +423,8 @@ namespace PJ_RingMaker
                         selPucks.RemoveAt(selPucks.Count - 1);
                         selPuckPlane.RemoveAt(selPuckPlane.Count - 1);
                     }
+                    // Undo acts once; it is turned on again for each further profile to remove.
+                    toggleHistory = false;
                 }
                 else if (resAcc == GetResult.Point)
                 {
@@ -505,6 +509,7 @@ namespace PJ_RingMaker
                     selPucks.Add(cloneNc);
                 }
             }
+            if (selPt.Count == 0) return Result.Nothing;
 
             //--------------------------SPECIFY PARAMETERS FOR SWEEP-----------------------------
             var mySweepOpt1 = new List<Guid>();
@@ -512,6 +517,7 @@ namespace PJ_RingMaker
             bool sweepMaintainHight = true;
             bool sweepRebuildXsec = true;
             bool sweepFlipRail = false;
+            bool railFlipped = false;
 
             int xy = 0;
             List<string> optXyRebuild = new List<string> { "None", "Rebuild", "Refit" };
@@ -521,9 +527,10 @@ namespace PJ_RingMaker
 
             while (true)
             {
-                // The flip is applied again on every later pass while the toggle stays on.
-                if (sweepFlipRail)
+                // The rail is reversed only when the Flip_Rail toggle changes, so it follows the toggle.
+                if (sweepFlipRail != railFlipped)
                 {
+                    railFlipped = sweepFlipRail;
                     ringSize.Reverse();
                 }
                 if (ot1 == null)
@@ -532,7 +539,7 @@ namespace PJ_RingMaker
 
                     var selC = new NurbsCurve[selPucks.Count];
                     // Moves the seam to the first placed profile's point so the sweep starts
-                    // there. This needs at least one placed profile; otherwise selPt[0] throws.
+                    // there. The placement loop leaves at least one placed profile.
                     ringSize.ClosestPoint(selPt[0], out double tPara);
                     ringSize.ChangeClosedCurveSeam(tPara);
 
@@ -611,7 +618,7 @@ namespace PJ_RingMaker
                     else selC[0] = selPucks[0];
 
                     // ---------------------SWEEP COMMAND_Variabelen-------------
-                    Brep[] sweep01 = Brep.CreateFromSweep(ringSize, ot1, selC, Point3d.Unset, Point3d.Unset, sweepClosedBool, doc.ModelAbsoluteTolerance, rhinoXyRebuild[xy], rebuildPoints, doc.ModelAbsoluteTolerance, sweepRebuildXsec);
+                    Brep[] sweep01 = Brep.CreateFromSweep(ringSize, ot1, selC, Point3d.Unset, Point3d.Unset, sweepClosedBool, doc.ModelAbsoluteTolerance, rhinoXyRebuild[xy], rebuildPoints, doc.ModelAbsoluteTolerance, sweepMaintainHight);
                     foreach (var sp in sweep01)
                     {
                         mySweepOpt1.Add(doc.Objects.AddBrep(sp));

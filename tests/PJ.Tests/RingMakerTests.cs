@@ -46,5 +46,36 @@ namespace PJ.Tests
             Assert.Equal(2, run.Objects.Count(o => o.Description.StartsWith("curve, closed, degree 1")));
             Assert.Equal(5, run.Objects.Count);
         }
+
+        [Fact]
+        public void EnterBeforeAnyProfileEndsWithNothing()
+        {
+            var run = HostRun.Start(RingMaker, "PJ_RingMaker", "No", "54", "", "");
+
+            Assert.Equal(new[] { "Nothing" }, run.Results("PJ_RingMaker"));
+            Assert.Single(run.Objects);
+        }
+
+        // Undo removes the second profile only: the option change after it removes nothing more.
+        [Fact]
+        public void UndoRemovesOnlyTheLastProfile()
+        {
+            var run = HostRun.Start(RingMaker, "PJ_RingMaker", "No", "54", "", "Profile=Rectangle", "0,0,8.594", "2", "3",
+                "0,0,-8.594", "2", "3", "Undo", "Profile=Round", "", "");
+
+            AssertBand(run);
+            Assert.Equal(3, run.Objects.Count);
+        }
+
+        // Two rails: turning Auto_Adjust off keeps the height (Maintain_Hight stays on), as the defaults do.
+        [Fact]
+        public void AutoAdjustOffLeavesTheHeightMaintained()
+        {
+            var run = HostRun.Start(RingMaker, "Polyline 11,0,0 0,0,11 -11,0,0 0,0,-11 11,0,0", "PJ_RingMaker", "No", "54", "#1",
+                "Profile=Rectangle", "0,0,8.594", "2", "3", "", "Auto_Adjust", "");
+
+            Assert.Equal(new[] { "Success" }, run.Results("PJ_RingMaker"));
+            Assert.Equal(12, run.Objects.Single(o => o.Description.StartsWith("surface")).SizeY, 2);
+        }
     }
 }
