@@ -225,12 +225,14 @@ namespace PJ_Halo
 
                 //Adds boundary curve
                 Curve[] boundaryCurveArray = c.Offset(halopl, horOffset, doc.ModelAbsoluteTolerance, CurveOffsetCornerStyle.Smooth);
+                if (boundaryCurveArray == null) return Result.Failure;
                 Curve boundaryCurve = boundaryCurveArray[0];
                 Transform boundaryCurveTransform = Transform.Translation(halopl.ZAxis * -vertOffset);
                 boundaryCurve.Transform(boundaryCurveTransform);
 
                 //Adds lower offset curve
                 Curve[] offsetCurveArray = boundaryCurve.Offset(halopl, topWidth, doc.ModelAbsoluteTolerance, CurveOffsetCornerStyle.Smooth);
+                if (offsetCurveArray == null) return Result.Failure;
                 Curve lowerCurve = offsetCurveArray[0];
                 // 0.017453 converts degrees to radians. With the defaults, tan(5°) * 1.8 ≈ 0.157,
                 // so the outer edge drops about 0.16 below the inner edge.
@@ -318,6 +320,7 @@ namespace PJ_Halo
                         // from the extrusion cut.
                         List<Brep> objarray = new () { htcyl};
 
+                        if (boolbossdiff != null)
                         foreach (Brep pnt in boolbossdiff)
                         {
                             objarray.Add(pnt);
@@ -454,7 +457,7 @@ namespace PJ_Halo
                             // radius ends and the taper starts.
                             pipeCurve.ClosestPoint(ptAt, out double tVal);
 
-                            double length2 = tVal / pipeCurve.GetLength();
+                            double length2 = (tVal - pipeCurve.Domain.T0) / pipeCurve.Domain.Length;
 
                             radiusCurve = new [] {0.0, length2, 1.0};
                             radiusDist = new [] {prongTop / 2.0, prongTop / 2.0, prongBottom / 2.0};
@@ -484,7 +487,7 @@ namespace PJ_Halo
                             }
 
                             midCurve.ClosestPoint(ptAt, out double tVal);                            
-                            double length2 = tVal / midCurve.GetLength();
+                            double length2 = (tVal - midCurve.Domain.T0) / midCurve.Domain.Length;
 
                             radiusCurve = new [] {0.0, length2, 1.0};
                             radiusDist = new [] {prongTop / 2.0, prongTop / 2.0, prongBottom / 2.0};

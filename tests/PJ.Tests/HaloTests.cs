@@ -49,5 +49,15 @@ namespace PJ.Tests
                 Assert.InRange(r.Max[2], top - 0.4, top - 0.2);
             });
         }
+
+        // An inward horizontal offset past the outline's centre gives no curve: Failure, nothing added.
+        [Fact]
+        public void HorizontalOffsetPastTheCentreFails()
+        {
+            var run = HostRun.Start(new[] { "013_PJHalo" }, "Circle 0,0,0 3", "PJ_Halo", "No", "#1", "HorizontalOffset=-4");
+
+            Assert.Equal(new[] { "Failure" }, run.Results("PJ_Halo"));
+            Assert.Single(run.Objects);
+        }
     }
 }

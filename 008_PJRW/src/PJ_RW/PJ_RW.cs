@@ -88,10 +88,10 @@ namespace PJ_RW
                     if (addOffset)
                     {
                         Curve[] offsetCurve1 = nurbsCircle.Offset(Plane.WorldZX, offset1, doc.ModelAbsoluteTolerance, CurveOffsetCornerStyle.None);
-                        doc.Objects.AddCurve(offsetCurve1[0]);
+                        if (offsetCurve1 != null) doc.Objects.AddCurve(offsetCurve1[0]);
 
                         Curve[] offsetCurve2 = nurbsCircle.Offset(Plane.WorldZX, offset2, doc.ModelAbsoluteTolerance, CurveOffsetCornerStyle.None);
-                        doc.Objects.AddCurve(offsetCurve2[0]);
+                        if (offsetCurve2 != null) doc.Objects.AddCurve(offsetCurve2[0]);
                     }
                     doc.Objects.AddCurve(nurbsCircle);
                     continue;

@@ -1,5 +1,6 @@
 // Part of the plain stand-in for Rhino's SDK: internal helpers for curves (spline sampling, plane fit, offset,
-// join, planar boolean union). Approximate: polyline offsets (no self-intersection clean-up), polygon unions.
+// join, planar boolean union). Approximate: polyline offsets (no self-intersection clean-up; a closed one
+// that collapses inward is none), polygon unions.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -232,10 +233,20 @@ namespace Rhino.Geometry
                 }
             }
             if (closed) { brk.Add(outPts.Count); outPts.Add(outPts[0]); }
+            // an inward offset of a closed curve whose every segment comes nearer the curve than its distance has collapsed
+            if (closed && d < 0 && Enumerable.Range(1, outPts.Count - 1)
+                    .All(i => Nearest(P, outPts[i - 1] + (outPts[i] - outPts[i - 1]) * 0.5) < -d * 0.9)) return null;
             int spans = c.Deg == 1 ? Math.Max(1, brk.Distinct().Count() - 1) : c.Spans + 2 * arcs;
             Point3d[] ctrl = c.Deg == 1 ? brk.Distinct().Select(b => outPts[b]).ToArray() : (Point3d[])c.Ctrl.Clone();
             return Curve.Make(outPts, ctrl, c.Deg, spans, brk);
         }
+
+        static double Nearest(Point3d[] P, Point3d q) => Enumerable.Range(0, P.Length - 1).Min(j =>
+        {
+            Vector3d s = P[j + 1] - P[j];
+            double u = s * s > 0 ? Math.Clamp((q - P[j]) * s / (s * s), 0, 1) : 0;
+            return q.DistanceTo(P[j] + s * u);
+        });
 
         /// <summary>Greedy chaining of curve ends within tol; the joined curve's segments are the pieces.</summary>
         internal static Curve[] Join(IEnumerable<Curve> input, double tol, bool preserveDirection)
