@@ -38,5 +38,15 @@ namespace PJ.Tests
             Assert.Equal(new[] { "Failure" }, run.Results("PJ_AJour"));
             Assert.Equal(4, run.Objects.Count);
         }
+
+        // Cones of border size 0 give no union: Failure, and the previous pass's cutters are gone.
+        [Fact]
+        public void ZeroBorderSizeFailsWithoutCutters()
+        {
+            var run = HostRun.Start(new[] { "015_PJVoronoiTest" }, Drawing.Concat(new[] { "PJ_AJour", "No", "#2 #3", "#1", "#4", "BorderCuttersSize=0" }).ToArray());
+
+            Assert.Equal(new[] { "Failure" }, run.Results("PJ_AJour"));
+            Assert.Equal(4, run.Objects.Count);
+        }
     }
 }

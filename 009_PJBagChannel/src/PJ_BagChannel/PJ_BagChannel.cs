@@ -79,7 +79,7 @@ namespace PJ_BagChannel
                 var c = cSrf[0];
                 if (cSrf.Length > 1)
                 {
-                    var c2 = Curve.CreateBooleanUnion(cSrf, doc.ModelAbsoluteTolerance);
+                    var c2 = Curve.JoinCurves(cSrf, doc.ModelAbsoluteTolerance);
                     if (c2.Length != 0) c = c2[0];
                 }
                 curves.Add(c);
@@ -138,6 +138,10 @@ namespace PJ_BagChannel
                 .OrderByDescending(c => c.Value).Skip(1).Take(2).ToList();
             // -------------- start ------------
             var srfId = doc.Objects.AddBrep(splits[0]);
+            // a face picked from a polysurface: the polysurface's other faces stay
+            var restBrep = objRefSrf.Brep();
+            restBrep.Faces.RemoveAt(bFace.ComponentIndex().Index);
+            if (restBrep.Faces.Count > 0) doc.Objects.AddBrep(restBrep);
             doc.Objects.Delete(objRefSrf, true);
             while (true)
             {

@@ -127,6 +127,8 @@ namespace PJ_VoronoiTest
                     cutBreps.Add(cylBrep2);
                 }
                 Brep[] union = Brep.CreateBooleanUnion(cutBreps, doc.ModelAbsoluteTolerance);
+                if (union == null)
+                    return Rhino.Commands.Result.Failure;
 
                 Brep[] cutter = union[0].Split(surfToBrep, doc.ModelAbsoluteTolerance);
 
