@@ -194,7 +194,7 @@ namespace PJ_GemMaker
                     break;
                 }
                 else if (res == GetResult.Cancel)
-                    return Result.Failure;
+                    return Result.Cancel;
 
                 if (res == GetResult.Option)
                 {
@@ -929,8 +929,8 @@ namespace PJ_GemMaker
                         if (selectedStone != 0)
                             ApplyMaterial(doc, objId, selectedStone);
 
-                        // Unlike the other cuts, no redraw comes before this prompt, so the
-                        // preview may not be shown before the user is asked.
+                        // As for the other cuts, the preview is drawn before the user is asked.
+                        doc.Views.Redraw();
                         GetOption go7 = new GetOption();
                         go7.SetCommandPrompt("Please choose pearl diameter. Press ENTER when done");
                         go7.AcceptNothing(true);
@@ -958,15 +958,13 @@ namespace PJ_GemMaker
                     break;
 
             }
-            // This second lookup runs even when selectedStone is 0 ("None"), so FindMaterial and
-            // CreateMineral are also asked for index 0 and that material is applied to the kept
-            // object.
+            // For selectedStone 0 ("None") no material is made or applied, as in the editing loops.
             Mat getMat = new Mat();
             RenderMaterial myMat = getMat.FindMaterial(doc, 2, selectedStone, false);  //searches the materialtable for existing ones
 
             // Only a newly created material is added to the table here, whereas ApplyMaterial adds
             // the material whether it was found or created.
-            if (myMat == null)
+            if (myMat == null && selectedStone != 0)
             {
                 myMat = getMat.CreateMineral(doc, selectedStone);   //if it doesn't exist create a new one
                 doc.RenderMaterials.Add(myMat);
@@ -977,14 +975,14 @@ namespace PJ_GemMaker
             // ended on Cancel the object was already deleted, FindId returns null, and the
             // material and tags are skipped.
             RhinoObject rhinoObj = doc.Objects.FindId(objId);
-            if (rhinoObj != null)
+            if (rhinoObj != null && selectedStone != 0)
             {
                 rhinoObj.RenderMaterial = myMat;
                 rhinoObj.CommitChanges();
-                // The user strings are set after CommitChanges here, so the order differs from
-                // ApplyMaterial, where CommitChanges comes last.
+                // The user strings are set after that CommitChanges, so they are committed again.
                 rhinoObj.Attributes.SetUserString("material", myMat.Name);
                 rhinoObj.Attributes.SetUserString("type", "stone");
+                rhinoObj.CommitChanges();
             }
 
             doc.Views.Redraw();

@@ -74,7 +74,7 @@ namespace PJ.Tests
             var stone = run.Objects[2 * cut];
             var outline = run.Objects[2 * cut + 1];
             Assert.StartsWith(kind, stone.Description);
-            Assert.Contains("material None | strings material=None;type=stone", stone.Line);
+            Assert.DoesNotContain("material", stone.Line);
             Assert.Equal(sizeX, stone.SizeX, 0.01);
             Assert.Equal(sizeY, stone.SizeY, 0.01);
             Assert.True(stone.Min[2] < 0 && stone.Max[2] > 0, "the girdle lies at z=0");

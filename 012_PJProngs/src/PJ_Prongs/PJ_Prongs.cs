@@ -133,6 +133,8 @@ namespace PJ_Prongs
             goCurve.AcceptNothing(true);
             goCurve.GroupSelect = true;
             GetResult goC = goCurve.GetMultiple(1, 0);
+            if (goC == GetResult.Cancel)
+                return Result.Cancel;
 
             // ------ if curveselect ------------------------------
             if (goC == GetResult.Object)
@@ -232,6 +234,7 @@ namespace PJ_Prongs
                     {
                         doc.Objects.Delete(doc.Objects.FindId(prongId));
                     }
+                    prongsObjsList.Clear();
                     if (paramDone == GetResult.Cancel)
                     {
                         break;
