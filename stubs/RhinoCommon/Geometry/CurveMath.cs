@@ -1,5 +1,6 @@
 // Part of the plain stand-in for Rhino's SDK: internal helpers for curves (spline sampling, plane fit, offset,
-// join, planar boolean union). Approximate: polyline offsets (no self-intersection clean-up), polygon unions.
+// join, planar boolean union). Approximate: polyline offsets (no self-intersection clean-up; a closed one
+// that collapses inward is none), polygon unions.
 using System;
 using System.Collections.Generic;
 using System.Linq;
