@@ -607,7 +607,7 @@ namespace PJ_Halo
                 // stays in the document.
                 if (response == GetResult.Cancel)
                 {
-                    break;
+                    return Result.Cancel;
                 }
 
             }

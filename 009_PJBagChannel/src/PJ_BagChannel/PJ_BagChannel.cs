@@ -320,7 +320,7 @@ namespace PJ_BagChannel
                 {
                     doc.Objects.Delete(srfId, true);
                     doc.Objects.AddSurface(surface);
-                    break;
+                    return Result.Cancel;
                 }
             }
             return Result.Success;
