@@ -234,7 +234,7 @@ namespace Rhino.Geometry
                 }
             }
             if (closed) { brk.Add(outPts.Count); outPts.Add(outPts[0]); }
-            if (closed && Enumerable.Range(0, outPts.Count - 1).Select(i => outPts[i] + (outPts[i + 1] - outPts[i]) * 0.5)
+            if (closed && d < 0 && Enumerable.Range(0, outPts.Count - 1).Select(i => outPts[i] + (outPts[i + 1] - outPts[i]) * 0.5)
                     .All(q => c.ClosestPoint(q, out double s) && c.PointAt(s).DistanceTo(q) < Math.Abs(d) * 0.9)) return null;
             int spans = c.Deg == 1 ? Math.Max(1, brk.Distinct().Count() - 1) : c.Spans + 2 * arcs;
             Point3d[] ctrl = c.Deg == 1 ? brk.Distinct().Select(b => outPts[b]).ToArray() : (Point3d[])c.Ctrl.Clone();
