@@ -14,7 +14,7 @@ namespace PJ.Tests
         [Fact]
         public void OnePyramidCutterUnderEachStoneInOneGroup()
         {
-            var run = HostRun.Start(new[] { "015_PJVoronoiTest" }, Drawing.Concat(new[] { "PJ_AJour", "No", "#2 #3", "#1", "#4", "" }).ToArray());
+            var run = HostRun.Start(new[] { "PJ_VoronoiTest" }, Drawing.Concat(new[] { "PJ_AJour", "No", "#2 #3", "#1", "#4", "" }).ToArray());
 
             Assert.Equal(new[] { "Success" }, run.Results("PJ_AJour"));
             var cutters = run.Objects.Where(o => o.Layer == "AJour Cutters").OrderBy(o => o.Min[0]).ToList();
@@ -32,7 +32,7 @@ namespace PJ.Tests
         [Fact]
         public void OutlinePickedAmongTheStonesIsRefused()
         {
-            var run = HostRun.Start(new[] { "015_PJVoronoiTest" }, Drawing.Concat(new[] { "PJ_AJour", "No", "#2 #4" }).ToArray());
+            var run = HostRun.Start(new[] { "PJ_VoronoiTest" }, Drawing.Concat(new[] { "PJ_AJour", "No", "#2 #4" }).ToArray());
 
             Assert.Contains("Only select circles!", run.Output);
             Assert.Equal(new[] { "Failure" }, run.Results("PJ_AJour"));
@@ -43,7 +43,7 @@ namespace PJ.Tests
         [Fact]
         public void ZeroBorderSizeFailsWithoutCutters()
         {
-            var run = HostRun.Start(new[] { "015_PJVoronoiTest" }, Drawing.Concat(new[] { "PJ_AJour", "No", "#2 #3", "#1", "#4", "BorderCuttersSize=0" }).ToArray());
+            var run = HostRun.Start(new[] { "PJ_VoronoiTest" }, Drawing.Concat(new[] { "PJ_AJour", "No", "#2 #3", "#1", "#4", "BorderCuttersSize=0" }).ToArray());
 
             Assert.Equal(new[] { "Failure" }, run.Results("PJ_AJour"));
             Assert.Equal(4, run.Objects.Count);

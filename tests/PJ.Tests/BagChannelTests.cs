@@ -10,7 +10,7 @@ namespace PJ.Tests
         [InlineData("Polyline 18,6,0 2,6,0")]   // drawn backwards: the command turns it round
         public void ChannelBetweenTheRailsFilledWithEightBaguettes(string secondRail)
         {
-            var run = HostRun.Start(new[] { "009_PJBagChannel" },
+            var run = HostRun.Start(new[] { "PJ_BagChannel" },
                 "PlaneSrf 0,0,0 20,10,0", "Polyline 2,4,0 18,4,0", secondRail,
                 "PJ_BagChannel", "No", "#1", "#2 #3", "NumberOfBaguettes=8", "");
 

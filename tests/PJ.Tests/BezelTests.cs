@@ -12,7 +12,7 @@ namespace PJ.Tests
         [Fact]
         public void RoundBezelOfDiameter6GivesRimAndHollowWall()
         {
-            var run = HostRun.Start(new[] { "002_PJBezel" }, "PJ_Bezel", "No", "6", "BezelSlope", "");
+            var run = HostRun.Start(new[] { "PJ_Bezel" }, "PJ_Bezel", "No", "6", "BezelSlope", "");
 
             Assert.Equal(new[] { "Success" }, run.Results("PJ_Bezel"));
             Assert.Equal(2, run.Objects.Count);
@@ -29,7 +29,7 @@ namespace PJ.Tests
         [Fact]
         public void OpenCurveIsRefusedThenClosedPolylineBuilds()
         {
-            var run = HostRun.Start(new[] { "002_PJBezel" },
+            var run = HostRun.Start(new[] { "PJ_Bezel" },
                 "Polyline 0,0,0 6,0,0 6,4,0 0,4,0 0,0,0", "Polyline 10,0,0 15,0,0 15,5,0",
                 "PJ_Bezel", "No", "#2", "#1", "BezelSlope", "");
 
@@ -46,7 +46,7 @@ namespace PJ.Tests
         public void DiameterTooSmallForTheWallEndsWithFailure()
         {
             // Radius 0.3: the wall's inward offset by 0.4 has no curve.
-            var run = HostRun.Start(new[] { "002_PJBezel" }, "PJ_Bezel", "No", "0.6", "");
+            var run = HostRun.Start(new[] { "PJ_Bezel" }, "PJ_Bezel", "No", "0.6", "");
 
             Assert.Equal(new[] { "Failure" }, run.Results("PJ_Bezel"));
             Assert.Empty(run.Objects);

@@ -7,7 +7,7 @@ namespace PJ.Tests
 {
     public class GemMakerTests
     {
-        static readonly string[] GemMaker = { "014_PJGemMaker" };
+        static readonly string[] GemMaker = { "PJ_GemMaker" };
 
         static readonly string[] Cuts = { "Brilliant", "Oval", "Baguette", "Princess", "Emerald", "Pear", "Marquise",
             "Tapered", "Trillion", "Triangle", "Cushion", "Antique", "Heart", "Cabochon", "Pearl" };

@@ -15,7 +15,7 @@ namespace PJ.Tests
         public void EnterKeepsHaloProngsAndGroupedCircles(double top, int circles, params string[] typed)
         {
             var lines = new[] { $"Circle 0,0,{top} 3" }.Concat(typed).Append("").ToArray();
-            var run = HostRun.Start(new[] { "013_PJHalo" }, lines);
+            var run = HostRun.Start(new[] { "PJ_Halo" }, lines);
 
             Assert.Equal(new[] { "Success" }, run.Results("PJ_Halo"));
             if (typed[0].StartsWith("Polyline"))
@@ -54,7 +54,7 @@ namespace PJ.Tests
         [Fact]
         public void HorizontalOffsetPastTheCentreFails()
         {
-            var run = HostRun.Start(new[] { "013_PJHalo" }, "Circle 0,0,0 3", "PJ_Halo", "No", "#1", "HorizontalOffset=-4");
+            var run = HostRun.Start(new[] { "PJ_Halo" }, "Circle 0,0,0 3", "PJ_Halo", "No", "#1", "HorizontalOffset=-4");
 
             Assert.Equal(new[] { "Failure" }, run.Results("PJ_Halo"));
             Assert.Single(run.Objects);

@@ -5,7 +5,7 @@ namespace PJ.Tests
 {
     public class HingeTests
     {
-        static readonly string[] Hinge = { "004_PJHinge" };
+        static readonly string[] Hinge = { "PJ_Hinge" };
 
         static HostRun Run(params string[] rest) =>
             HostRun.Start(Hinge, new[] { "Box -5,-0.5,-3 5,0.5,3", "PJ_Hinge", "No", "-1,0,0", "1,0,0", "4", "1" }.Concat(rest).ToArray());

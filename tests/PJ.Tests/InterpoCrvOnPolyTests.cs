@@ -12,7 +12,7 @@ namespace PJ.Tests
         {
             var lines = new[] { "Box 0,0,0 10,10,2", "PJ_InterpoCrvOnPoly", "No", "#1", "Points=20", "1,1,2", "3,4,2" }
                 .Concat(middle).Concat(new[] { "9,5,2", "" }).ToArray();
-            var run = HostRun.Start(new[] { "005_PJInterpoCrvOnPoly" }, lines);
+            var run = HostRun.Start(new[] { "PJ_InterpoCrvOnPoly" }, lines);
 
             Assert.Equal(new[] { "Success" }, run.Results("PJ_InterpoCrvOnPoly"));
             Assert.Equal(2, run.Objects.Count);
@@ -25,7 +25,7 @@ namespace PJ.Tests
         [Fact]
         public void CurveOnAGemMakerStoneMesh()
         {
-            var run = HostRun.Start(new[] { "014_PJGemMaker", "005_PJInterpoCrvOnPoly" },
+            var run = HostRun.Start(new[] { "PJ_GemMaker", "PJ_InterpoCrvOnPoly" },
                 "PJ_GemMaker", "No", "", "Diameter=10", "",
                 "PJ_InterpoCrvOnPoly", "No", "#3", "-4,0,1", "0,-4,1", "4,0,1", "0,4,1", "");
 
@@ -43,7 +43,7 @@ namespace PJ.Tests
         [Fact]
         public void ChosenDegreeHoldsForThreePointsAndLaterRuns()
         {
-            var run = HostRun.Start(new[] { "005_PJInterpoCrvOnPoly" }, "Box 0,0,0 10,10,2",
+            var run = HostRun.Start(new[] { "PJ_InterpoCrvOnPoly" }, "Box 0,0,0 10,10,2",
                 "PJ_InterpoCrvOnPoly", "No", "#1", "Degree=1", "1,1,2", "3,4,2", "6,2,2", "",
                 "PJ_InterpoCrvOnPoly", "#1", "1,1,2", "3,4,2", "6,2,2", "9,5,2", "");
 

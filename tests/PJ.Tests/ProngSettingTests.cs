@@ -14,7 +14,7 @@ namespace PJ.Tests
         [InlineData("Type=Angular", 4, 3.0, 2.48)]
         public void EnterKeepsRailsAndEvenlySpacedProngs(string option, int prongs, double middleReach, double bottomReach)
         {
-            var run = HostRun.Start(new[] { "001_PJProngSetting" }, "PJ_ProngSetting", "No", "6", option, "");
+            var run = HostRun.Start(new[] { "PJ_ProngSetting" }, "PJ_ProngSetting", "No", "6", option, "");
 
             Assert.Equal(new[] { "Success" }, run.Results("PJ_ProngSetting"));
             Assert.Equal(2 + prongs, run.Objects.Count);
@@ -57,7 +57,7 @@ namespace PJ.Tests
         public void OutlineTooSmallForTheBandEndsWithFailure()
         {
             // Radius 1: the band's inward offset by the middle rail diameter 1.5 has no curve.
-            var run = HostRun.Start(new[] { "001_PJProngSetting" }, "PJ_ProngSetting", "No", "2", "Type=Round_Angular", "");
+            var run = HostRun.Start(new[] { "PJ_ProngSetting" }, "PJ_ProngSetting", "No", "2", "Type=Round_Angular", "");
 
             Assert.Equal(new[] { "Failure" }, run.Results("PJ_ProngSetting"));
             Assert.Empty(run.Objects);
@@ -67,7 +67,7 @@ namespace PJ.Tests
         public void AngularWithNoProngsKeepsTheBand()
         {
             // No prongs to intersect with the shell: the intersection gives null and only the band is left.
-            var run = HostRun.Start(new[] { "001_PJProngSetting" }, "PJ_ProngSetting", "No", "6", "Type=Angular", "ProngNumber=0", "");
+            var run = HostRun.Start(new[] { "PJ_ProngSetting" }, "PJ_ProngSetting", "No", "6", "Type=Angular", "ProngNumber=0", "");
 
             Assert.Equal(new[] { "Success" }, run.Results("PJ_ProngSetting"));
             Assert.Equal(2, run.Objects.Count);

@@ -6,7 +6,7 @@ namespace PJ.Tests
 {
     public class ProngsTests
     {
-        static readonly string[] Prongs = { "012_PJProngs" };
+        static readonly string[] Prongs = { "PJ_Prongs" };
 
         // A prong of diameter 0.9 from z -0.2 to 0.5, plus round caps of radius 0.45.
         static void AssertProng(Listed prong, double x, double y)

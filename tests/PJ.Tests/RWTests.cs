@@ -7,7 +7,7 @@ namespace PJ.Tests
 {
     public class RWTests
     {
-        static readonly string[] RW = { "008_PJRW" };
+        static readonly string[] RW = { "PJ_RW" };
 
         static void AssertCircle(Listed circle, string layer, double radius)
         {

@@ -7,7 +7,7 @@ namespace PJ.Tests
         [Fact]
         public void EscKeepsTheDocumentThenBothCirclesAreReplacedByTheLine()
         {
-            var run = HostRun.Start(new[] { "010_PJReplace" },
+            var run = HostRun.Start(new[] { "PJ_Replace" },
                 "Circle 10,0,0 1", "Circle 0,10,0 1", "Polyline 0,0,0 2,0,0",
                 "PJ_Replace", "No", "#1 #2", "Esc",
                 "PJ_Replace", "#1 #2", "#3");

@@ -5,7 +5,7 @@ namespace PJ.Tests
 {
     public class RingMakerTests
     {
-        static readonly string[] RingMaker = { "011_PJRingMaker" };
+        static readonly string[] RingMaker = { "PJ_RingMaker" };
 
         // Ring size 54 (radius 8.594 in world ZX), a Rectangle profile 2 high and 3 wide: the code's
         // width rule scales the 4-wide profile along Y by 3/2, so the band is 6 wide.

@@ -7,7 +7,7 @@ namespace PJ.Tests
         [Fact]
         public void CircleGivesOneStoneAndTheOpenLineIsLeftOut()
         {
-            var run = HostRun.Start(new[] { "006_PJSimpleGem" },
+            var run = HostRun.Start(new[] { "PJ_SimpleGem" },
                 "Circle 0,0,0 3", "Polyline 10,0,0 15,0,0", "PJ_SimpleGem", "No", "#1 #2", "Table=57", "");
 
             Assert.Contains("Some curve(s) excluded because not closed and/or planar.", run.Output);
@@ -25,7 +25,7 @@ namespace PJ.Tests
         public void OutlineTooThinForTheTableGetsNoStone()
         {
             // The 10 x 1 rectangle's table offset passes its middle; the circle still gets its stone.
-            var run = HostRun.Start(new[] { "006_PJSimpleGem" },
+            var run = HostRun.Start(new[] { "PJ_SimpleGem" },
                 "Polyline 0,0,0 10,0,0 10,1,0 0,1,0 0,0,0", "Circle 20,0,0 3", "PJ_SimpleGem", "No", "#1 #2", "");
 
             Assert.Equal(new[] { "Success" }, run.Results("PJ_SimpleGem"));

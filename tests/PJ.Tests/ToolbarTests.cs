@@ -5,7 +5,7 @@ namespace PJ.Tests
 {
     public class ToolbarTests
     {
-        static readonly string[] Toolbars = { "003_PJToolbar010", "016_PJToolbar8001" };
+        static readonly string[] Toolbars = { "PJ_Toolbar010", "PJ_Toolbar8001" };
 
         [Fact]
         public void BothPalettesLoadAtStartAndBothCommandsSucceed()
@@ -27,7 +27,7 @@ namespace PJ.Tests
         {
             // A copy of the built plug-in beside a Resources folder that lacks the palette.
             var copy = Directory.CreateTempSubdirectory("pj-toolbar-").FullName;
-            var built = Path.Combine(HostRun.Root, "003_PJToolbar010", "bin");
+            var built = Path.Combine(HostRun.Root, "PJ_Toolbar010", "bin");
             var dll = Directory.GetFiles(built, "PJ_Toolbar010.dll", SearchOption.AllDirectories)[0];
             File.Copy(dll, Path.Combine(copy, "PJ_Toolbar010.dll"));
             Directory.CreateDirectory(Path.Combine(copy, "Resources"));

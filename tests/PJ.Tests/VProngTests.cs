@@ -5,7 +5,7 @@ namespace PJ.Tests
 {
     public class VProngTests
     {
-        static readonly string[] VProng = { "007_PJVProng" };
+        static readonly string[] VProng = { "PJ_VProng" };
 
         static readonly string[] Example = { "PJ_VProng", "No", "0,0,5", "1.45,0,5", "Bend=0.5", "2,0,0", "2.725,0,0" };
 
