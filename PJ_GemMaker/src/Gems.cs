@@ -114,8 +114,8 @@ namespace PJ_GemMaker
             for (int i = 0; i < 4; i++)
             {
                 pavMeshFull.Append(pavMesh);
-                Point3d centerPoint = new Point3d(0, 0, 0); //origin X Y Z
-                Vector3d orientPlane = new Vector3d(0, 0, 1);// z xis
+                Point3d centerPoint = Point3d.Origin; //origin X Y Z
+                Vector3d orientPlane = Vector3d.ZAxis;// z xis
                 // Rotates the source mesh in place. The copy already appended is unaffected, and
                 // the next pass appends the turned version.
                 pavMesh.Rotate(RhinoMath.ToRadians(90), orientPlane, centerPoint);
@@ -215,16 +215,16 @@ namespace PJ_GemMaker
             for (int i = 0; i < 4; i++)
             {
                 ovalGem.Append(ovalMesh);
-                Point3d centerPoint = new Point3d(0, 0, 0); //origin X Y Z
-                Vector3d orientPlane = new Vector3d(0, 0, 1);// z xis
+                Point3d centerPoint = Point3d.Origin; //origin X Y Z
+                Vector3d orientPlane = Vector3d.ZAxis;// z xis
                 ovalMesh.Rotate(RhinoMath.ToRadians(90), orientPlane, centerPoint);
             }
             //smooth only edge border for output
             ovalGem.Compact();
             ovalGem.Weld(0.001);
 
-            Point3d centerPlane = new Point3d(0, 0, 0);
-            Vector3d zAxis = new Vector3d(0, 0, 1);
+            Point3d centerPlane = Point3d.Origin;
+            Vector3d zAxis = Vector3d.ZAxis;
             Plane plane = new Plane(centerPlane, zAxis);
             // Z is scaled by the width, not the length, so the depth follows the narrow dimension.
             // Example: 6 × 8 gives a height of 0.6 × 6 = 3.6.
@@ -294,16 +294,16 @@ namespace PJ_GemMaker
             for (int i = 0; i < 2; i++)
             {
                 baguetGem.Append(baguetMesh);
-                Point3d centerPoint = new Point3d(0, 0, 0); //origin X Y Z
-                Vector3d orientPlane = new Vector3d(0, 0, 1);// z xis
+                Point3d centerPoint = Point3d.Origin; //origin X Y Z
+                Vector3d orientPlane = Vector3d.ZAxis;// z xis
                 baguetMesh.Rotate(RhinoMath.ToRadians(180), orientPlane, centerPoint);
             }
             //smooth only edge border for output
             baguetGem.Compact();
             baguetGem.Weld(0.001);
 
-            Point3d centerPlane = new Point3d(0, 0, 0);
-            Vector3d zAxis = new Vector3d(0, 0, 1);
+            Point3d centerPlane = Point3d.Origin;
+            Vector3d zAxis = Vector3d.ZAxis;
             Plane plane = new Plane(centerPlane, zAxis);
             // Depth again follows the width. Example: 3 × 6 gives a height of about 0.381 × 3 ≈
             // 1.14.
@@ -437,8 +437,8 @@ namespace PJ_GemMaker
 
 
             //polyline for edit swept global mesh gem object for the OUTER EDGE CUTTER  (whole outer border with corner cuts)
-            Point3d centerPlane = new Point3d(0, 0, 0);
-            Vector3d zAxis = new Vector3d(0, 0, 1);
+            Point3d centerPlane = Point3d.Origin;
+            Vector3d zAxis = Vector3d.ZAxis;
             List<Point3d> editPoints = new List<Point3d>();
             //get/select offext girdles points for new polyline to edge cutter to subtract at the end from preliminary gem shape
             //offext girdle point 23-26 rotated
@@ -452,8 +452,8 @@ namespace PJ_GemMaker
             for (int i = 23; i < 27; i++)
             {
                 Point3d selectVertice = emeraldMesh.Vertices.Point3dAt(i);
-                var point3 = Transform.Rotation(Math.PI, zAxis, centerPlane);
-                selectVertice.Transform(point3);
+                var halfTurn = Transform.Rotation(Math.PI, zAxis, centerPlane);
+                selectVertice.Transform(halfTurn);
                 editPoints.Add(selectVertice);
             }
 
@@ -699,8 +699,8 @@ namespace PJ_GemMaker
 
 
             //polyline for edit swept global mesh gem object for the OUTER EDGE CUTTER  (whole outer border)
-            Point3d centerPlane = new Point3d(0, 0, 0);
-            Vector3d zAxis = new Vector3d(0, 0, 1);
+            Point3d centerPlane = Point3d.Origin;
+            Vector3d zAxis = Vector3d.ZAxis;
 
             //polyline for edit swept global mesh gem object for sweep function
             List<Point3d> editPoints = new List<Point3d>();
@@ -718,8 +718,8 @@ namespace PJ_GemMaker
                 for (int i = 23; i < 39; i++)
                 {
                     Point3d selectVertice = pearGem.Vertices.Point3dAt(i);
-                    var view2 = Transform.Mirror(Plane.WorldYZ);
-                    selectVertice.Transform(view2);
+                    var mirrorYZ = Transform.Mirror(Plane.WorldYZ);
+                    selectVertice.Transform(mirrorYZ);
                     editPoints.Add(selectVertice);
                 }
                 List<Point3d> editPointsPoly = new List<Point3d>();
@@ -749,8 +749,8 @@ namespace PJ_GemMaker
                 Mesh pearOval = new Mesh();
                 {
                     pearOval.Append(pearGem);
-                    Point3d mirrorOrigin = new Point3d(0, 0, 0); //origin X Y Z
-                    Vector3d mirrorOrientation = new Vector3d(1, 0, 0);// x axis
+                    Point3d mirrorOrigin = Point3d.Origin; //origin X Y Z
+                    Vector3d mirrorOrientation = Vector3d.XAxis;// x axis
                     Plane mirrorPlane = new Plane(mirrorOrigin, mirrorOrientation);
                     var mirrorTransform = Transform.Mirror(mirrorPlane);
                     // Mirrors the source mesh in place; the copy already appended keeps the
@@ -764,8 +764,8 @@ namespace PJ_GemMaker
                     pearOval.Compact();
                     pearOval.Weld(0.001);
                 }
-                Point3d centerPlaneS = new Point3d(0, 0, 0); //origin X Y Z
-                Vector3d orientPlane = new Vector3d(0, 0, 1);// z xis
+                Point3d centerPlaneS = Point3d.Origin; //origin X Y Z
+                Vector3d orientPlane = Vector3d.ZAxis;// z xis
                 Plane plane = new Plane(centerPlaneS, orientPlane);
                 // Y is divided by the unit length of 1.6. Example: pearLength = 8 gives a Y factor
                 // of 5, so -0.5…1.1 maps to -2.5…5.5. The curve gets the same transform so it
@@ -963,8 +963,8 @@ namespace PJ_GemMaker
             navGem.Faces.AddFace(45, 46, 47, 48);
 
             //polyline for edit swept global mesh gem object for the OUTER EDGE CUTTER  (whole outer border)
-            Point3d centerPlane = new Point3d(0, 0, 0);
-            Vector3d zAxis = new Vector3d(0, 0, 1);
+            Point3d centerPlane = Point3d.Origin;
+            Vector3d zAxis = Vector3d.ZAxis;
             //get polyline for edge cutter
             List<Point3d> navOneSeg = new List<Point3d>();
             {
@@ -1015,8 +1015,8 @@ namespace PJ_GemMaker
 
                 // Joining uses the document's absolute tolerance. The code takes the first result
                 // and expects the two halves to join into one closed curve.
-                Curve[] riat = Curve.JoinCurves(joinCurve, doc.ModelAbsoluteTolerance);
-                Curve navPoly = riat[0];
+                Curve[] joinedCurves = Curve.JoinCurves(joinCurve, doc.ModelAbsoluteTolerance);
+                Curve navPoly = joinedCurves[0];
 
                 //mesh to create girdle outline
                 navGem.Unweld(0.001, false);
@@ -1024,8 +1024,8 @@ namespace PJ_GemMaker
                 Mesh navette = new Mesh();
                 {
                     MeshNav.Append(navGem);
-                    Point3d MirrorOrigin = new Point3d(0, 0, 0); //origin X Y Z
-                    Vector3d MirrorPlaneZ = new Vector3d(1, 0, 0);// x axis
+                    Point3d MirrorOrigin = Point3d.Origin; //origin X Y Z
+                    Vector3d MirrorPlaneZ = Vector3d.XAxis;// x axis
                     Plane MirrorPlaneX = new Plane(MirrorOrigin, MirrorPlaneZ);
                     var simpleMirror = Transform.Mirror(MirrorPlaneX);
                     // First mirror, across YZ, completes the upper half.
@@ -1033,7 +1033,7 @@ namespace PJ_GemMaker
                     MeshNav.Append(navGem);
                     //smooth only edge border for output
                     navette.Append(MeshNav);
-                    Vector3d MirrorPlaneY = new Vector3d(0, 1, 0);// y axis
+                    Vector3d MirrorPlaneY = Vector3d.YAxis;// y axis
                     Plane YoffPlane = new Plane(MirrorOrigin, MirrorPlaneY);
                     var simpleyOff = Transform.Mirror(YoffPlane);
                     // Second mirror, across XZ, flips the upper half to make the lower half. The
@@ -1049,8 +1049,8 @@ namespace PJ_GemMaker
 
 
 
-                Point3d centerPlaneS = new Point3d(0, 0, 0); //origin X Y Z
-                Vector3d orientPlane = new Vector3d(0, 0, 1);// z xis
+                Point3d centerPlaneS = Point3d.Origin; //origin X Y Z
+                Vector3d orientPlane = Vector3d.ZAxis;// z xis
                 Plane plane = new Plane(centerPlaneS, orientPlane);
                 // Y is divided by 2.2, the unit tip-to-tip length. Example: navLength = 11 gives a
                 // factor of 5. Depth follows navWidth.
@@ -1154,8 +1154,8 @@ namespace PJ_GemMaker
             for (int i = 0; i < 4; i++)
             {
                 MeshPrinc.Append(MeshSegment_gem);
-                Point3d centerPoint = new Point3d(0, 0, 0); //origin X Y Z
-                Vector3d orientPlane = new Vector3d(0, 0, 1);// z xis
+                Point3d centerPoint = Point3d.Origin; //origin X Y Z
+                Vector3d orientPlane = Vector3d.ZAxis;// z xis
                 MeshSegment_gem.Rotate(RhinoMath.ToRadians(90), orientPlane, centerPoint);
             }
             //smooth only edge border for output
@@ -1255,8 +1255,8 @@ namespace PJ_GemMaker
 
             trapMesh.Unweld(0.001, false);
 
-            Point3d centerPlane = new Point3d(0, 0, 0);
-            Vector3d zAxis = new Vector3d(0, 0, 1);
+            Point3d centerPlane = Point3d.Origin;
+            Vector3d zAxis = Vector3d.ZAxis;
             Plane plane = new Plane(centerPlane, zAxis);
             // X is scaled by tL and Y by tW1. Depth also follows tL.
             var sca = Transform.Scale(plane, tL, tW1, tL);
@@ -1394,8 +1394,8 @@ namespace PJ_GemMaker
             trilGem.Faces.AddFace(8, 15, 21);
             trilGem.Faces.AddFace(15, 20, 21);
 
-            Point3d centerPlane = new Point3d(0, 0, 0);
-            Vector3d zAxis = new Vector3d(0, 0, 1);
+            Point3d centerPlane = Point3d.Origin;
+            Vector3d zAxis = Vector3d.ZAxis;
             //polyline for edit swept global mesh gem object for sweep function
             List<Point3d> editPoints = new List<Point3d>();
             {
@@ -1424,8 +1424,8 @@ namespace PJ_GemMaker
                     trilShape = trilShapeOVP;
                 }
                 // The first joined curve is taken as the closed girdle path.
-                Curve[] trilinado = Curve.JoinCurves(triliCurves, doc.ModelAbsoluteTolerance);
-                Curve trilPath = trilinado[0];
+                Curve[] joinedCurves = Curve.JoinCurves(triliCurves, doc.ModelAbsoluteTolerance);
+                Curve trilPath = joinedCurves[0];
 
 
                 //mesh to create for outter cutter
@@ -1433,8 +1433,8 @@ namespace PJ_GemMaker
                 Mesh trilGem2 = new Mesh();
                 {
                     trilGem2.Append(trilGem);
-                    Point3d MirrorOrigin = new Point3d(0, 0, 0); //origin X Y Z
-                    Vector3d MirrorPlane = new Vector3d(1, 0, 0);// x axis
+                    Point3d MirrorOrigin = Point3d.Origin; //origin X Y Z
+                    Vector3d MirrorPlane = Vector3d.XAxis;// x axis
                     Plane MirrorPlane1 = new Plane(MirrorOrigin, MirrorPlane);
                     var simpleMirror2 = Transform.Mirror(MirrorPlane1);
                     trilGem.Transform(simpleMirror2);
@@ -1529,8 +1529,8 @@ namespace PJ_GemMaker
                 Mesh plainTrigon = new Mesh();
                 {
                     plainTrigon.Append(trigonMesh);
-                    Point3d mirrorOrigin = new Point3d(0, 0, 0); //origin X Y Z
-                    Vector3d MirrorPlane = new Vector3d(1, 0, 0);// x axis
+                    Point3d mirrorOrigin = Point3d.Origin; //origin X Y Z
+                    Vector3d MirrorPlane = Vector3d.XAxis;// x axis
                     Plane mirrorRuler = new Plane(mirrorOrigin, MirrorPlane);
                     var mirrorMotion = Transform.Mirror(mirrorRuler);
                     // Mirrors in place after the first copy is appended. Winding flips, so
@@ -1704,19 +1704,19 @@ namespace PJ_GemMaker
                 //mesh to create girdle outline
                 //copy profile for rotation
                 List<Curve> cushShape = new List<Curve>();
-                Point3d zerovalue = new Point3d(0, 0, 0); //origin X Y Z
-                Vector3d rotationPlane = new Vector3d(0, 0, 1);// z xis
+                Point3d zerovalue = Point3d.Origin; //origin X Y Z
+                Vector3d rotationPlane = Vector3d.ZAxis;// z xis
                 // Four copies of the quarter arc, each turned 90° from the last, meet end to end
                 // into a closed loop.
                 for (int i = 0; i < 4; i++)
                 {
                     cushShape.Add(cushInter);
-                    Curve briyo = cushInter.DuplicateCurve();
-                    briyo.Rotate(RhinoMath.ToRadians(90), rotationPlane, zerovalue);
-                    cushInter = briyo;
+                    Curve rotatedCopy = cushInter.DuplicateCurve();
+                    rotatedCopy.Rotate(RhinoMath.ToRadians(90), rotationPlane, zerovalue);
+                    cushInter = rotatedCopy;
                 }
-                Curve[] cushOise = Curve.JoinCurves(cushShape, doc.ModelAbsoluteTolerance);
-                Curve cushPoly = cushOise[0];
+                Curve[] joinedCurves = Curve.JoinCurves(cushShape, doc.ModelAbsoluteTolerance);
+                Curve cushPoly = joinedCurves[0];
                 //rebuild for girdle path
                 Curve cushPo = cushPoly.Rebuild(14, 3, false);
 
@@ -1736,8 +1736,8 @@ namespace PJ_GemMaker
                     plainCushion.Weld(0.001);
                 }
 
-                Point3d centerPlane1 = new Point3d(0, 0, 0); //origin X Y Z
-                Vector3d zAxis1 = new Vector3d(0, 0, 1);// z xis
+                Point3d centerPlane1 = Point3d.Origin; //origin X Y Z
+                Vector3d zAxis1 = Vector3d.ZAxis;// z xis
                 Plane plane1 = new Plane(centerPlane1, zAxis1);
                 // Depth follows cushWidth. The curve gets the same transform so it matches the
                 // mesh girdle.
@@ -1884,8 +1884,8 @@ namespace PJ_GemMaker
                 for (int i = 19; i > 15; i--)
                 {
                     Point3d selectVertice = antiMesh.Vertices.Point3dAt(i); //19-16
-                    var flipMesh = Transform.Mirror(Plane.WorldYZ);
-                    selectVertice.Transform(flipMesh);
+                    var mirrorYZ = Transform.Mirror(Plane.WorldYZ);
+                    selectVertice.Transform(mirrorYZ);
                     editPoints.Add(selectVertice);
                 }
                 //project girdle points to flat
@@ -1905,24 +1905,24 @@ namespace PJ_GemMaker
                 {
                     editPointsP.Add(editPoints[i]);
                 }
-                Curve pntFnGum = Curve.CreateInterpolatedCurve(editPointsP, 3);
+                Curve sideCurve = Curve.CreateInterpolatedCurve(editPointsP, 3);
 
                 //mesh to create girdle outline
                 //copy profile for rotation
                 List<Curve> padPoly = new List<Curve>();
-                Point3d zerovalue = new Point3d(0, 0, 0); //origin X Y Z
-                Vector3d rotationPlane = new Vector3d(0, 0, 1);// z xis
+                Point3d zerovalue = Point3d.Origin; //origin X Y Z
+                Vector3d rotationPlane = Vector3d.ZAxis;// z xis
                 // Four 90° copies of the corner-to-corner side close the outline. This is offset
                 // by 45° from the mesh quarters but covers the same loop.
                 for (int i = 0; i < 4; i++)
                 {
-                    padPoly.Add(pntFnGum);
-                    Curve pntOty = pntFnGum.DuplicateCurve();
-                    pntOty.Rotate(RhinoMath.ToRadians(90), rotationPlane, zerovalue);
-                    pntFnGum = pntOty;
+                    padPoly.Add(sideCurve);
+                    Curve rotatedCopy = sideCurve.DuplicateCurve();
+                    rotatedCopy.Rotate(RhinoMath.ToRadians(90), rotationPlane, zerovalue);
+                    sideCurve = rotatedCopy;
                 }
-                Curve[] pad2222 = Curve.JoinCurves(padPoly, doc.ModelAbsoluteTolerance);
-                Curve pntPeo = pad2222[0];
+                Curve[] joinedCurves = Curve.JoinCurves(padPoly, doc.ModelAbsoluteTolerance);
+                Curve antOutline = joinedCurves[0];
 
                 antiMesh.Unweld(0.001, false);
 
@@ -1939,15 +1939,15 @@ namespace PJ_GemMaker
                 plainAnti.Compact();
                 plainAnti.Weld(0.001);
 
-                Point3d centerPlane1 = new Point3d(0, 0, 0); //origin X Y Z
-                Vector3d zAxis1 = new Vector3d(0, 0, 1);// z xis
+                Point3d centerPlane1 = Point3d.Origin; //origin X Y Z
+                Vector3d zAxis1 = Vector3d.ZAxis;// z xis
                 Plane plane1 = new Plane(centerPlane1, zAxis1);
                 // Depth follows antWidth, as in the cushion.
                 var scaleTrans = Transform.Scale(plane1, antLength, antWidth, antWidth);
                 plainAnti.Transform(scaleTrans);
-                pntPeo.Transform(scaleTrans);
+                antOutline.Transform(scaleTrans);
 
-                return Tuple.Create(plainAnti, pntPeo);
+                return Tuple.Create(plainAnti, antOutline);
             }
         }
 
@@ -2161,64 +2161,64 @@ namespace PJ_GemMaker
 
             //every second girdle point, projected flat
             List<Point3d> editPoints = new List<Point3d>();
-            Point3d girdle_id = new Point3d();
+            Point3d girdlePoint = new Point3d();
             // Even indices from 22 to 38 give nine upper girdle points from the cleft to the
             // point. Z is set to 0 to flatten them onto the girdle mid-plane.
             for (int ind = 22; ind < 39; ind++)
             {
                 if (ind % 2 == 0)
                 {
-                    girdle_id = heartMesh.Vertices.Point3dAt(ind);
-                    girdle_id.Z = 0;
-                    editPoints.Add(girdle_id);
+                    girdlePoint = heartMesh.Vertices.Point3dAt(ind);
+                    girdlePoint.Z = 0;
+                    editPoints.Add(girdlePoint);
                 }
             }
-            Curve icarus = Curve.CreateInterpolatedCurve(editPoints, 3);
+            Curve interpCurve = Curve.CreateInterpolatedCurve(editPoints, 3);
             // Rebuilding to 9 control points at degree 3, with end tangents preserved, smooths the
             // half outline.
-            NurbsCurve finigal = icarus.Rebuild(9, 3, true);
+            NurbsCurve halfOutline = interpCurve.Rebuild(9, 3, true);
             //mirror
-            Point3d dotukMi = new Point3d(0, 0, 0); //origin X Y Z
-            Vector3d ostaDna = new Vector3d(0, 1, 0);// y axis
-            Plane plani = new Plane(dotukMi, ostaDna);
-            Transform sefiet_lum = Transform.Mirror(plani);
+            Point3d yMirrorOrigin = Point3d.Origin; //origin X Y Z
+            Vector3d yMirrorNormal = Vector3d.YAxis;// y axis
+            Plane yMirrorPlane = new Plane(yMirrorOrigin, yMirrorNormal);
+            Transform yMirror = Transform.Mirror(yMirrorPlane);
             // The mirror across XZ negates Y. The point moves to y = -0.688 and the cleft lobe to
             // +Y. Mesh and curve are flipped together.
-            heartMesh.Transform(sefiet_lum);
-            finigal.Transform(sefiet_lum);
+            heartMesh.Transform(yMirror);
+            halfOutline.Transform(yMirror);
             // The duplicate becomes the -X half of the outline once the YZ mirror below is applied
             // to it.
-            Curve teaLa = finigal.DuplicateCurve();
+            Curve otherHalf = halfOutline.DuplicateCurve();
 
             //mesh to create girdle
             heartMesh.Unweld(0.001, false);
-            Mesh kup = new Mesh();
+            Mesh plainHeart = new Mesh();
             {
-                kup.Append(heartMesh);
-                Point3d MirrorOrigin = new Point3d(0, 0, 0); //origin X Y Z
-                Vector3d MirrorPlaneZ = new Vector3d(1, 0, 0);// x xis
+                plainHeart.Append(heartMesh);
+                Point3d MirrorOrigin = Point3d.Origin; //origin X Y Z
+                Vector3d MirrorPlaneZ = Vector3d.XAxis;// x xis
                 Plane MirrorPlaneX = new Plane(MirrorOrigin, MirrorPlaneZ);
                 var simpleMirror = Transform.Mirror(MirrorPlaneX);
                 // The same YZ mirror is applied to the mesh and to the duplicate curve, so both
                 // halves stay matched.
                 heartMesh.Transform(simpleMirror);
-                teaLa.Transform(simpleMirror);
-                List<Curve> downVagr = new List<Curve>();
-                downVagr.Add(finigal);
-                downVagr.Add(teaLa);
+                otherHalf.Transform(simpleMirror);
+                List<Curve> outlineHalves = new List<Curve>();
+                outlineHalves.Add(halfOutline);
+                outlineHalves.Add(otherHalf);
                 // Uses the library's default join tolerance. The two halves share end points on x
                 // = 0, and the first joined curve is used.
-                Curve[] gethSt = Curve.JoinCurves(downVagr);
-                Curve hpk = gethSt[0];
-                kup.Append(heartMesh);
+                Curve[] joinedCurves = Curve.JoinCurves(outlineHalves);
+                Curve heartOutline = joinedCurves[0];
+                plainHeart.Append(heartMesh);
                 // The mirror reversed winding on the second half.
-                kup.UnifyNormals();
+                plainHeart.UnifyNormals();
                 //smooth only edge border for output
-                kup.Compact();
-                kup.Weld(0.001);
+                plainHeart.Compact();
+                plainHeart.Weld(0.001);
 
-                Point3d centerPlaneS = new Point3d(0, 0, 0); //origin X Y Z
-                Vector3d orientPlane = new Vector3d(0, 0, 1);// z xis
+                Point3d centerPlaneS = Point3d.Origin; //origin X Y Z
+                Vector3d orientPlane = Vector3d.ZAxis;// z xis
                 Plane plane = new Plane(centerPlaneS, orientPlane);
                 // The fixed 1.025 × 1.045 stretch runs before sizing. Applying the same pair of
                 // transforms, in the same order, to mesh and curve keeps the outline on the
@@ -2226,11 +2226,11 @@ namespace PJ_GemMaker
                 // 1.025 × 6 ≈ 3.0.
                 var scaleTrms = Transform.Scale(plane, 1.025, 1.045, 1);
                 var scalexTrm = Transform.Scale(plane, heartWidth, heartLength, heartWidth);
-                kup.Transform(scaleTrms);
-                kup.Transform(scalexTrm);
-                hpk.Transform(scaleTrms);
-                hpk.Transform(scalexTrm);
-                return Tuple.Create(kup, hpk);
+                plainHeart.Transform(scaleTrms);
+                plainHeart.Transform(scalexTrm);
+                heartOutline.Transform(scaleTrms);
+                heartOutline.Transform(scalexTrm);
+                return Tuple.Create(plainHeart, heartOutline);
             }
         }
     }

@@ -735,18 +735,16 @@ namespace PJ_GemMaker
 
                         doc.Views.Redraw();
 
-                        // The variable is named cushValues, but this prompt belongs to the antique
-                        // cut.
-                        GetOption cushValues = new GetOption();
-                        cushValues.SetCommandPrompt("Please choose antique cut length and width. Press ENTER when done");
-                        cushValues.AcceptNothing(true);
+                        GetOption antValues = new GetOption();
+                        antValues.SetCommandPrompt("Please choose antique cut length and width. Press ENTER when done");
+                        antValues.AcceptNothing(true);
                         OptionDouble antLength = new OptionDouble(antCutL);
-                        cushValues.AddOptionDouble("Length", ref antLength);
+                        antValues.AddOptionDouble("Length", ref antLength);
                         OptionDouble antWidth = new OptionDouble(antCutW);
-                        cushValues.AddOptionDouble("Width", ref antWidth);
+                        antValues.AddOptionDouble("Width", ref antWidth);
 
 
-                        GetResult rslt0 = cushValues.Get();
+                        GetResult rslt0 = antValues.Get();
                         antCutL = antLength.CurrentValue;
                         antCutW = antWidth.CurrentValue;
 
@@ -820,21 +818,21 @@ namespace PJ_GemMaker
                         // Splitting at parameter 0.0 in direction 1 gives two halves. The code
                         // treats [0] as the bottom and [1] as the top, and that order is what
                         // gives each half its own height scale.
-                        Surface[] interSections = mySphere.Split(1, 0.0);
+                        Surface[] halves = mySphere.Split(1, 0.0);
                         // The sphere is 1 across, so each half is 0.5 high and its scale is
                         // doubled: with a height of 6 and a bottom of 2, the top scales by 8 to
                         // stand 4 high and the bottom scales by 4 to stand 2 high, making a total
                         // of 6.
-                        Transform tr1 = Transform.Scale(Plane.WorldXY, cabochonL, cabochonW, (cabochonH - cabochonB) * 2);
-                        Transform tr2 = Transform.Scale(Plane.WorldXY, cabochonL, cabochonW, cabochonB * 2);
-                        interSections[0].Transform(tr2);
-                        interSections[1].Transform(tr1);
+                        Transform topScale = Transform.Scale(Plane.WorldXY, cabochonL, cabochonW, (cabochonH - cabochonB) * 2);
+                        Transform bottomScale = Transform.Scale(Plane.WorldXY, cabochonL, cabochonW, cabochonB * 2);
+                        halves[0].Transform(bottomScale);
+                        halves[1].Transform(topScale);
 
-                        Brep b1 = interSections[0].ToBrep();
-                        Brep b2 = interSections[1].ToBrep();
+                        Brep bottomHalf = halves[0].ToBrep();
+                        Brep topHalf = halves[1].ToBrep();
                         // JoinBreps can return more than one piece; only the first is used as the
                         // stone.
-                        Brep[] cabs = Brep.JoinBreps(new[] { b1, b2 }, doc.ModelAbsoluteTolerance);
+                        Brep[] cabs = Brep.JoinBreps(new[] { bottomHalf, topHalf }, doc.ModelAbsoluteTolerance);
 
                         Brep cabochon = cabs[0];
 
@@ -852,7 +850,7 @@ namespace PJ_GemMaker
                             Curve[] offsetCurve = curveEllipse.Offset(Plane.WorldXY, -cabochonBS, doc.ModelAbsoluteTolerance, CurveOffsetCornerStyle.None);
                             offsetCurve[0].Translate(Plane.WorldXY.Normal * (-cabochonB));
                             Brep[] loft1 = Brep.CreateFromLoft(new Curve[] { curveEllipse, offsetCurve[0] }, Point3d.Unset, Point3d.Unset, LoftType.Straight, false); //loft sets the bottom
-                            cabs = Brep.JoinBreps(new[] { loft1[0], b2 }, doc.ModelAbsoluteTolerance);
+                            cabs = Brep.JoinBreps(new[] { loft1[0], topHalf }, doc.ModelAbsoluteTolerance);
                             cabochon = cabs[0].CapPlanarHoles(doc.ModelAbsoluteTolerance);
 
 
@@ -866,30 +864,30 @@ namespace PJ_GemMaker
                         doc.Views.Redraw();
 
 
-                        GetOption go6 = new GetOption();
-                        go6.SetCommandPrompt("Please choose cabochon lenght and width. Press ENTER when done");
-                        go6.AcceptNothing(true);
+                        GetOption cabochonValues = new GetOption();
+                        cabochonValues.SetCommandPrompt("Please choose cabochon lenght and width. Press ENTER when done");
+                        cabochonValues.AcceptNothing(true);
                         OptionDouble length = new OptionDouble(cabochonL);
-                        go6.AddOptionDouble("Length", ref length);
+                        cabochonValues.AddOptionDouble("Length", ref length);
                         OptionDouble width = new OptionDouble(cabochonW);
-                        go6.AddOptionDouble("Width", ref width);
+                        cabochonValues.AddOptionDouble("Width", ref width);
                         OptionDouble high = new OptionDouble(cabochonH);
-                        go6.AddOptionDouble("Height", ref high);
+                        cabochonValues.AddOptionDouble("Height", ref high);
                         OptionDouble bot = new OptionDouble(cabochonB);
-                        go6.AddOptionDouble("Bottom", ref bot);
+                        cabochonValues.AddOptionDouble("Bottom", ref bot);
                         OptionToggle strightBottom = new OptionToggle(cabochonS, "Off", "On");
-                        go6.AddOptionToggle("StraightBottom", ref strightBottom);
+                        cabochonValues.AddOptionToggle("StraightBottom", ref strightBottom);
                         // The slope option is created every pass but shown only when
                         // StraightBottom was on at the start of the pass; turning the toggle on
                         // shows it on the next pass.
                         OptionDouble slope = new OptionDouble(cabochonBS);
                         if (cabochonS)
                         {
-                            go6.AddOptionDouble("BottomSlope", ref slope);
+                            cabochonValues.AddOptionDouble("BottomSlope", ref slope);
                         }
 
 
-                        GetResult rslt12 = go6.Get();
+                        GetResult rslt12 = cabochonValues.Get();
                         cabochonL = length.CurrentValue;
                         cabochonW = width.CurrentValue;
                         cabochonH = high.CurrentValue;
@@ -924,20 +922,20 @@ namespace PJ_GemMaker
                         var mySphere = new Sphere(Point3d.Origin, pearlD / 2);
                         var myCircle = new Circle(Point3d.Origin, pearlD / 2);
                         objId = doc.Objects.AddSphere(mySphere);
-                        Guid circle = doc.Objects.AddCircle(myCircle);
+                        Guid circleId = doc.Objects.AddCircle(myCircle);
 
                         if (selectedStone != 0)
                             ApplyMaterial(doc, objId, selectedStone);
 
                         // As for the other cuts, the preview is drawn before the user is asked.
                         doc.Views.Redraw();
-                        GetOption go7 = new GetOption();
-                        go7.SetCommandPrompt("Please choose pearl diameter. Press ENTER when done");
-                        go7.AcceptNothing(true);
+                        GetOption pearlValues = new GetOption();
+                        pearlValues.SetCommandPrompt("Please choose pearl diameter. Press ENTER when done");
+                        pearlValues.AcceptNothing(true);
                         OptionDouble diameter = new OptionDouble(pearlD);
-                        go7.AddOptionDouble("Diameter", ref diameter);
+                        pearlValues.AddOptionDouble("Diameter", ref diameter);
 
-                        GetResult rslt13 = go7.Get();
+                        GetResult rslt13 = pearlValues.Get();
                         pearlD = diameter.CurrentValue;
 
 
@@ -948,7 +946,7 @@ namespace PJ_GemMaker
                         else
                         {
                             doc.Objects.Delete(objId, false);
-                            doc.Objects.Delete(circle, false);
+                            doc.Objects.Delete(circleId, false);
                             if (rslt13 == GetResult.Cancel) { break; }
                             
                         }
