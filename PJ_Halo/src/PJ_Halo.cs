@@ -76,8 +76,8 @@ namespace PJ_Halo
                         // The plane is fitted with a tolerance of 0.1. If that fails, a plane is
                         // built from the start point and the points at one and two thirds of the
                         // curve length.
-                        bool flag = c.TryGetPlane(out halopl, 0.1);
-                        if (flag == false)
+                        bool planeFound = c.TryGetPlane(out halopl, 0.1);
+                        if (planeFound == false)
                         {
                             double length = c.GetLength();
                             Point3d pt0 = c.PointAtStart;
@@ -117,8 +117,8 @@ namespace PJ_Halo
             double topWidth = 1.8;
             double topHeight = 1.5;
             double topAngle = 5.0;
-            double brillHgt = 1.2;
-            double brillDiam = 1.2;
+            double bottomWidth = 1.2;
+            double bottomHeight = 1.2;
             double haloSlope = 0.4;
             int brillCount = 4; //Must be equal or above 2.
             double brillSize = 1.2;
@@ -133,12 +133,12 @@ namespace PJ_Halo
             //Offset Options (X, Y)
             var horizontalOffset = new OptionDouble(horOffset);
             var verticalOffset = new OptionDouble(vertOffset);
-            var fingerDiam = new OptionDouble(fingerCircumf);
+            var fingerCircumference = new OptionDouble(fingerCircumf);
             var width = new OptionDouble(topWidth);
             var height = new OptionDouble(topHeight);
             var angle = new OptionDouble(topAngle);
-            var widthBottom = new OptionDouble(brillHgt);
-            var heightBottom = new OptionDouble(brillDiam);
+            var widthBottom = new OptionDouble(bottomWidth);
+            var heightBottom = new OptionDouble(bottomHeight);
             var slope = new OptionDouble(haloSlope);
 
             //Integer Values (count).
@@ -179,7 +179,7 @@ namespace PJ_Halo
                 // Finger circumference, bottom width and bottom height are offered only for type
                 // index 2, the "Full" entry.
                 if (haloStyle == 2)
-                    get.AddOptionDouble("FingerCircumference", ref fingerDiam);
+                    get.AddOptionDouble("FingerCircumference", ref fingerCircumference);
 
                 get.AddOptionDouble("HorizontalOffset", ref horizontalOffset);
                 get.AddOptionDouble("VerticalOffset", ref verticalOffset);
@@ -260,7 +260,7 @@ namespace PJ_Halo
                         // Blends from the inner start to the outer start with opposite tangents,
                         // giving the arched cross section of the rounded top.
                         Curve archedCurve = Curve.CreateArcBlend(boundaryCurve.PointAtStart, -curveNormalV3d, lowerCurve.PointAtStart, curveNormalV3d, 1.0);
-                        NurbsCurve archedCurveb = (NurbsCurve)archedCurve.Rebuild(4, 2, false); 
+                        NurbsCurve archedCurveb = archedCurve.Rebuild(4, 2, false); 
                         //Scale arched curve height to lower opening height distance / 2.
                         Transform transformz = Transform.Scale(new Plane(boundaryCurve.PointAtStart, bcAtoLcA, cToBcA2), 1, 1, topHeight / (topWidth / 2));
                         archedCurveb.Transform(transformz);
@@ -273,20 +273,20 @@ namespace PJ_Halo
                     //Type 1 Halo, tubular.
                     case 1:
 
-                        Curve offsetCurveAy = boundaryCurve.DuplicateCurve();
-                        Curve offsetCurveAx = lowerCurve.DuplicateCurve();
+                        Curve bottomInnerCurve = boundaryCurve.DuplicateCurve();
+                        Curve bottomOuterCurve = lowerCurve.DuplicateCurve();
                         // Both copies shrink toward the box centre by HaloSlope and drop by
                         // TopHeight, forming the lower ring of the tube.
                         Transform scaleAz = Transform.Scale(bbCenter, haloSlope);
                         Transform translateAz = Transform.Translation(halopl.ZAxis * -topHeight);
-                        offsetCurveAy.Transform(scaleAz);
-                        offsetCurveAx.Transform(scaleAz);
-                        offsetCurveAy.Transform(translateAz);
-                        offsetCurveAx.Transform(translateAz);
+                        bottomInnerCurve.Transform(scaleAz);
+                        bottomOuterCurve.Transform(scaleAz);
+                        bottomInnerCurve.Transform(translateAz);
+                        bottomOuterCurve.Transform(translateAz);
 
                         // The loft is closed, with its order running inner top, outer top, outer
                         // bottom, inner bottom, so the ring forms a closed tube.
-                        Brep[] breps1 = Brep.CreateFromLoft(new Curve[] { boundaryCurve, lowerCurve, offsetCurveAx, offsetCurveAy }, Point3d.Unset, Point3d.Unset, LoftType.Straight, true);
+                        Brep[] breps1 = Brep.CreateFromLoft(new Curve[] { boundaryCurve, lowerCurve, bottomOuterCurve, bottomInnerCurve }, Point3d.Unset, Point3d.Unset, LoftType.Straight, true);
                         breplist.Add(breps1[0]);
 
                         break;
@@ -295,12 +295,12 @@ namespace PJ_Halo
                     case 2:
                         //Cylinder 1.
                         double radiusm = fingerCircumf / (Math.PI * 2);
-                        Circle center = new (Plane.WorldZX, Point3d.Origin, radiusm);
-                        Circle externalCircle = new (Plane.WorldZX, Point3d.Origin, radiusm + brillDiam);
+                        Circle fingerCircle = new (Plane.WorldZX, Point3d.Origin, radiusm);
+                        Circle externalCircle = new (Plane.WorldZX, Point3d.Origin, radiusm + bottomHeight);
 
                         // The cylinders are 100 long, and both are shifted back 50 along Y so they
                         // are centred on the origin across the WorldZX plane.
-                        Cylinder cylinder = new (center, 100.0);
+                        Cylinder cylinder = new (fingerCircle, 100.0);
                         Brep htcyl = cylinder.ToBrep(true, true);
                         Cylinder outcyl = new (externalCircle, 100.0);
                         Brep outercyl = outcyl.ToBrep(true, true);
@@ -321,9 +321,9 @@ namespace PJ_Halo
                         List<Brep> objarray = new () { htcyl};
 
                         if (boolbossdiff != null)
-                        foreach (Brep pnt in boolbossdiff)
+                        foreach (Brep piece in boolbossdiff)
                         {
-                            objarray.Add(pnt);
+                            objarray.Add(piece);
                         }
                         
                         Curve scaledBoundaryCurve = boundaryCurve.DuplicateCurve();
@@ -341,15 +341,15 @@ namespace PJ_Halo
                             // The middle control point sits halfway down that drop, which curves
                             // the sweep rail.
                             Point3d midpoint = boundaryCurve.PointAtStart + halopl.ZAxis * -(((bbCenter.DistanceTo(Point3d.Origin)) - 5)/2);
-                            Curve bCAsLcA = Curve.CreateControlPointCurve (new Point3d[]{ boundaryCurve.PointAtStart, midpoint, scaledBoundaryCurve.PointAtStart },2);
+                            Curve innerRail = Curve.CreateControlPointCurve (new Point3d[]{ boundaryCurve.PointAtStart, midpoint, scaledBoundaryCurve.PointAtStart },2);
 
-                            Brep[] sweepaA = Brep.CreateFromSweep(boundaryCurve, scaledBoundaryCurve, bCAsLcA, true, doc.ModelAbsoluteTolerance);
+                            Brep[] sweepaA = Brep.CreateFromSweep(boundaryCurve, scaledBoundaryCurve, innerRail, true, doc.ModelAbsoluteTolerance);
 
                             midpoint = lowerCurve.PointAtStart + halopl.ZAxis * -(((bbCenter.DistanceTo(Point3d.Origin)) - 5)/2);
 
-                            Curve scaledBCuvrSA = Curve.CreateControlPointCurve (new Point3d[]{ lowerCurve.PointAtStart, midpoint, scaledLowerCurve.PointAtStart },2);
+                            Curve outerRail = Curve.CreateControlPointCurve (new Point3d[]{ lowerCurve.PointAtStart, midpoint, scaledLowerCurve.PointAtStart },2);
 
-                            Brep[] sweepaB = Brep.CreateFromSweep(lowerCurve, scaledLowerCurve, scaledBCuvrSA, true, doc.ModelAbsoluteTolerance);
+                            Brep[] sweepaB = Brep.CreateFromSweep(lowerCurve, scaledLowerCurve, outerRail, true, doc.ModelAbsoluteTolerance);
 
                             Brep[] halofromsweeps = Brep.CreateFromLoft(new Curve[] { boundaryCurve, lowerCurve}, Point3d.Unset, Point3d.Unset, LoftType.Straight, false);
 
@@ -457,9 +457,9 @@ namespace PJ_Halo
                             // radius ends and the taper starts.
                             pipeCurve.ClosestPoint(ptAt, out double tVal);
 
-                            double length2 = pipeCurve.Domain.NormalizedParameterAt(tVal);
+                            double topParam = pipeCurve.Domain.NormalizedParameterAt(tVal);
 
-                            radiusCurve = new [] {0.0, length2, 1.0};
+                            radiusCurve = new [] {0.0, topParam, 1.0};
                             radiusDist = new [] {prongTop / 2.0, prongTop / 2.0, prongBottom / 2.0};
                         }
 
@@ -487,9 +487,9 @@ namespace PJ_Halo
                             }
 
                             midCurve.ClosestPoint(ptAt, out double tVal);                            
-                            double length2 = midCurve.Domain.NormalizedParameterAt(tVal);
+                            double topParam = midCurve.Domain.NormalizedParameterAt(tVal);
 
-                            radiusCurve = new [] {0.0, length2, 1.0};
+                            radiusCurve = new [] {0.0, topParam, 1.0};
                             radiusDist = new [] {prongTop / 2.0, prongTop / 2.0, prongBottom / 2.0};
                         }
 
@@ -510,15 +510,15 @@ namespace PJ_Halo
                 // point.
                 for (int i = 0; i < brillCount; i++)
                 {
-                    double iterator = (1.0 / brillCount) * (i + 1);
-                    RhinoApp.WriteLine(iterator.ToString());
-                    Line diameterline = new (boundaryCurve.PointAtLength(iterator * boundaryCurve.GetLength()), lowerCurve.PointAtLength(iterator * lowerCurve.GetLength()));
+                    double fraction = (1.0 / brillCount) * (i + 1);
+                    RhinoApp.WriteLine(fraction.ToString());
+                    Line diameterline = new (boundaryCurve.PointAtLength(fraction * boundaryCurve.GetLength()), lowerCurve.PointAtLength(fraction * lowerCurve.GetLength()));
                     // Each marker is centred midway across the top face, with its diameter set by
                     // BrilliantSize.
                     Point3d circlecenter = diameterline.PointAt(0.5);
-                    Vector3d circleNormal = lowerCurve.PointAtLength(iterator * lowerCurve.GetLength()) - boundaryCurve.PointAtLength(iterator * boundaryCurve.GetLength());
-                    Vector3d extraNormal = new Plane(c.PointAtLength(iterator * c.GetLength()), lowerCurve.PointAtLength(iterator * lowerCurve.GetLength()), boundaryCurve.PointAtLength(iterator * boundaryCurve.GetLength())).Normal;
-                    Plane circleplane = new (boundaryCurve.PointAtLength(iterator * boundaryCurve.GetLength()), circleNormal, extraNormal);
+                    Vector3d circleNormal = lowerCurve.PointAtLength(fraction * lowerCurve.GetLength()) - boundaryCurve.PointAtLength(fraction * boundaryCurve.GetLength());
+                    Vector3d extraNormal = new Plane(c.PointAtLength(fraction * c.GetLength()), lowerCurve.PointAtLength(fraction * lowerCurve.GetLength()), boundaryCurve.PointAtLength(fraction * boundaryCurve.GetLength())).Normal;
+                    Plane circleplane = new (boundaryCurve.PointAtLength(fraction * boundaryCurve.GetLength()), circleNormal, extraNormal);
                     Circle hidingcircle = new (circleplane, circlecenter, brillSize / 2);
                     hidingCircles.Add(hidingcircle);
 
@@ -533,9 +533,9 @@ namespace PJ_Halo
 
                 // Only the marker circles are grouped. The solids are tracked separately in
                 // objlist.
-                foreach (Circle brep in hidingCircles)
+                foreach (Circle circle in hidingCircles)
                 {
-                    Guid guid = doc.Objects.AddCircle(brep);
+                    Guid guid = doc.Objects.AddCircle(circle);
                     grouplist.Add(guid);
                 }
 
@@ -568,7 +568,7 @@ namespace PJ_Halo
                     horOffset = horizontalOffset.CurrentValue;
                     
                     vertOffset = verticalOffset.CurrentValue;
-                    fingerCircumf = fingerDiam.CurrentValue;
+                    fingerCircumf = fingerCircumference.CurrentValue;
                     topWidth = width.CurrentValue;
                     topHeight = height.CurrentValue;
                     topAngle = angle.CurrentValue;
@@ -582,8 +582,8 @@ namespace PJ_Halo
                     prongHght = prongdHeight.CurrentValue;
                     prongCap = prongdCap.CurrentValue;
                     halostype = halostyp.CurrentValue;
-                    brillHgt = widthBottom.CurrentValue;
-                    brillDiam = heightBottom.CurrentValue;
+                    bottomWidth = widthBottom.CurrentValue;
+                    bottomHeight = heightBottom.CurrentValue;
                     prongPos = prongPositionOff.CurrentValue;
 
                     hidedir = hidedire.CurrentValue;

@@ -45,7 +45,7 @@ namespace PJ_RingMaker
         /// Height entered for the current profile. It is the divisor in the width preview and the
         /// width factor, so a zero height gives a zero divisor.
         /// </summary>
-        double factor1;
+        double profileHeight;
 
         /// <summary>
         /// Deletes every document object whose id is in the list. Use it to roll back temporary
@@ -103,7 +103,7 @@ namespace PJ_RingMaker
             if (refOb == null) return;
             Point3d pt = e.CurrentPoint;
             double dis = ptc.DistanceTo(pt);
-            Transform tr = Transform.Scale(pl1,1,1,dis/factor1);
+            Transform tr = Transform.Scale(pl1,1,1,dis/profileHeight);
             e.Display.DrawObject(refOb, tr);
         }
 
@@ -135,10 +135,10 @@ namespace PJ_RingMaker
                 if (gR1 == GetResult.Number)
                 {
                     pl1 = Plane.WorldZX;
-                    double num1 = circum1.Number();
+                    double circumference = circum1.Number();
 
                     // Circumference to radius is C / 2π. For example, 54 mm gives about 8.59 mm.
-                    var c1 = new Circle(Rhino.Geometry.Plane.WorldZX, Rhino.Geometry.Point3d.Origin, num1 / (2.0 * Math.PI));
+                    var c1 = new Circle(Rhino.Geometry.Plane.WorldZX, Rhino.Geometry.Point3d.Origin, circumference / (2.0 * Math.PI));
                     ringSize = c1.ToNurbsCurve();
                     o1 = ringSize.ClosedCurveOrientation(Rhino.Geometry.Plane.WorldZX);
                     doc.Objects.AddCurve(ringSize);
@@ -158,10 +158,10 @@ namespace PJ_RingMaker
                     bool checkPl = ringSize.TryGetPlane(out pl1, 0.1);
                     if (!checkPl)
                     {
-                        double le1 = ringSize.GetLength();
+                        double length = ringSize.GetLength();
                         Point3d p1 = ringSize.PointAtStart;
-                        Point3d p2 = ringSize.PointAt(le1 / 3);
-                        Point3d p3 = ringSize.PointAt((le1 / 3) * 2);
+                        Point3d p2 = ringSize.PointAt(length / 3);
+                        Point3d p3 = ringSize.PointAt((length / 3) * 2);
                         pl1 = new Plane(p1, p2, p3);
                     }
                     
@@ -184,12 +184,12 @@ namespace PJ_RingMaker
             }
 
             // ---------------- SELECT ANOTHER RAIL IF DOESNT EXIST ------------------------------
-            Curve ot1;
+            Curve outerRail;
             while (true)
             {
                 // Reset each pass so that rejecting an open curve cannot leave a stale outer rail
                 // behind.
-                ot1 = null;
+                outerRail = null;
                 GetObject circum2 = new GetObject();
                 circum2.GeometryFilter = Rhino.DocObjects.ObjectType.Curve;
                 circum2.SetCommandPrompt("Pick outer rail or press ENTER to continue with one rail");
@@ -206,9 +206,9 @@ namespace PJ_RingMaker
                     Rhino.DocObjects.ObjRef objr = circum2.Object(0);
                     RhinoObject obj = objr.Object();
                     if (obj == null) return Result.Failure;
-                    ot1 = objr.Curve();
-                    if (ot1 == null) return Result.Failure;
-                    if (ot1.IsClosed)
+                    outerRail = objr.Curve();
+                    if (outerRail == null) return Result.Failure;
+                    if (outerRail.IsClosed)
                     {                        
                         break;
                     }
@@ -222,12 +222,12 @@ namespace PJ_RingMaker
                 else if (gR2 == GetResult.Cancel) return Result.Failure;
                 else break;
             }
-            if (ot1 != null)
+            if (outerRail != null)
             {
-                o2 = ot1.ClosedCurveOrientation(pl1);
+                o2 = outerRail.ClosedCurveOrientation(pl1);
                 // Reverses the outer rail to match the ring-size rail's orientation in pl1, so
                 // both rails run the same way for the two-rail sweep.
-                if (o1 != o2) ot1.Reverse();
+                if (o1 != o2) outerRail.Reverse();
             }
 
             // --------------------- GENERATE PUCK PROFILES AND ADD TO SCENE -----------------------
@@ -238,7 +238,7 @@ namespace PJ_RingMaker
             var selPt = new List<Point3d>();
             // Index into puckList and the switch below. 7 means a custom curve picked from the
             // scene.
-            int xx = 0;
+            int profileIndex = 0;
             var pPuck = pC.Round();
 
             bool toggleHistory = false;
@@ -249,9 +249,9 @@ namespace PJ_RingMaker
             //-------------------------------------------------------------
             while (true)
             {
-                // Rebuilds the current profile on every pass. Custom-pick resets xx to 0
+                // Rebuilds the current profile on every pass. Custom-pick resets profileIndex to 0
                 // afterwards, so the option list shows Round again on the next prompt.
-                switch (xx)
+                switch (profileIndex)
                 {
                     case 0:
                         pPuck = pC.Round();
@@ -290,7 +290,7 @@ namespace PJ_RingMaker
                             if (res == GetResult.Cancel)
                             {
                                 pPuck = pC.Round();
-                                xx = 0;
+                                profileIndex = 0;
                                 break;
                             }
                             if (res == GetResult.Object)
@@ -324,7 +324,7 @@ namespace PJ_RingMaker
                         if (resGP2 == GetResult.Cancel)
                         {
                             pPuck = pC.Round();
-                            xx = 0;
+                            profileIndex = 0;
                             doc.Objects.UnselectAll();
                             break;
                         }
@@ -337,7 +337,7 @@ namespace PJ_RingMaker
                         if (resGP2 == GetResult.Cancel)
                         {
                             pPuck = pC.Round();
-                            xx = 0;
+                            profileIndex = 0;
                             doc.Objects.UnselectAll();
                             break;
                         }
@@ -350,7 +350,7 @@ namespace PJ_RingMaker
                         if (resGP2 == GetResult.Cancel)
                         {
                             pPuck = pC.Round();
-                            xx = 0;
+                            profileIndex = 0;
                             doc.Objects.UnselectAll();
                             break;
                         }
@@ -367,7 +367,7 @@ namespace PJ_RingMaker
 
                         pPuck.Transform(tr1);
                         doc.Objects.UnselectAll();
-                        xx = 0;
+                        profileIndex = 0;
                         break;
                     default:
                         pPuck = pC.Round();
@@ -389,7 +389,7 @@ namespace PJ_RingMaker
                 GetPoint pPt = new GetPoint();
                 //references obj transfortm prewiew
                 pPt.SetCommandPrompt("Pick point on rail to place ring profile or press ENTER to exit");
-                pPt.AddOptionList("Profile", puckList, xx);
+                pPt.AddOptionList("Profile", puckList, profileIndex);
                 var refRemoveBool = new OptionToggle(toggleHistory, "OFF", "ON");
                 pPt.AddOptionToggle("Undo", ref refRemoveBool);
                 pPt.Constrain(ringSize, false);
@@ -408,7 +408,7 @@ namespace PJ_RingMaker
                 }
                 else if (resAcc == GetResult.Option)
                 {
-                    xx = pPt.Option().CurrentListOptionIndex;
+                    profileIndex = pPt.Option().CurrentListOptionIndex;
                     toggleHistory = refRemoveBool.CurrentValue;
                     // Undo removes the last placed profile, its id and its entries in all three
                     // parallel lists. Those lists must stay index-aligned for the sweep ordering.
@@ -455,12 +455,12 @@ namespace PJ_RingMaker
                     pPt2.Tag = obj1;
 
                     GetResult resAcc2 = pPt2.Get();
-                    if (resAcc2 == GetResult.Number) factor1 = pPt2.Number();
-                    else if (resAcc2 == GetResult.Point) factor1 = ptc.DistanceTo(pPt2.Point());
+                    if (resAcc2 == GetResult.Number) profileHeight = pPt2.Number();
+                    else if (resAcc2 == GetResult.Point) profileHeight = ptc.DistanceTo(pPt2.Point());
                     else if (resAcc2 == GetResult.Cancel) continue;
                     // Height is treated as the full size, so the uniform scale is half of it, in
                     // the same way as the height preview.
-                    Transform tr1 = Rhino.Geometry.Transform.Scale(ptc, factor1 / 2.0);
+                    Transform tr1 = Rhino.Geometry.Transform.Scale(ptc, profileHeight / 2.0);
 
                     cloneNc.Transform(tr1);
                     idP = doc.Objects.AddCurve(cloneNc);
@@ -485,8 +485,8 @@ namespace PJ_RingMaker
                     GetResult resAcc3 = pPt3.Get();
                     // Width is expressed relative to the height already applied. For example,
                     // height 4 and width 6 gives a normal-axis factor of 1.5.
-                    if (resAcc3 == GetResult.Number) factor2 = pPt3.Number()/factor1;
-                    else if (resAcc3 == GetResult.Point) factor2 = ptc.DistanceTo(pPt3.Point()) / factor1;
+                    if (resAcc3 == GetResult.Number) factor2 = pPt3.Number()/profileHeight;
+                    else if (resAcc3 == GetResult.Point) factor2 = ptc.DistanceTo(pPt3.Point()) / profileHeight;
                     else if (resAcc3 == GetResult.Nothing)
                     {
                         factor2 = 1.0;
@@ -515,11 +515,11 @@ namespace PJ_RingMaker
             var mySweepOpt1 = new List<Guid>();
             bool sweepClosedBool = true;
             bool sweepMaintainHight = true;
-            bool sweepRebuildXsec = true;
+            bool sweepAutoAdjust = true;
             bool sweepFlipRail = false;
             bool railFlipped = false;
 
-            int xy = 0;
+            int rebuildIndex = 0;
             List<string> optXyRebuild = new List<string> { "None", "Rebuild", "Refit" };
             List<SweepRebuild> rhinoXyRebuild = new List<SweepRebuild> { SweepRebuild.None, SweepRebuild.Rebuild, SweepRebuild.Refit };
             int rebuildPoints = 0;
@@ -533,7 +533,7 @@ namespace PJ_RingMaker
                     railFlipped = sweepFlipRail;
                     ringSize.Reverse();
                 }
-                if (ot1 == null)
+                if (outerRail == null)
                 {
                     // ---------------------------- SWEEP COMMAND ------------------------------------
 
@@ -594,7 +594,7 @@ namespace PJ_RingMaker
                         break;
                     }
                 }
-                else if (ot1 != null)
+                else if (outerRail != null)
                 {
                     // ---------------------------- SWEEP COMMAND ------------------------------------
 
@@ -618,7 +618,7 @@ namespace PJ_RingMaker
                     else selC[0] = selPucks[0];
 
                     // ---------------------SWEEP COMMAND_Variabelen-------------
-                    Brep[] sweep01 = Brep.CreateFromSweep(ringSize, ot1, selC, Point3d.Unset, Point3d.Unset, sweepClosedBool, doc.ModelAbsoluteTolerance, rhinoXyRebuild[xy], rebuildPoints, doc.ModelAbsoluteTolerance, sweepMaintainHight);
+                    Brep[] sweep01 = Brep.CreateFromSweep(ringSize, outerRail, selC, Point3d.Unset, Point3d.Unset, sweepClosedBool, doc.ModelAbsoluteTolerance, rhinoXyRebuild[rebuildIndex], rebuildPoints, doc.ModelAbsoluteTolerance, sweepMaintainHight);
                     foreach (var sp in sweep01)
                     {
                         mySweepOpt1.Add(doc.Objects.AddBrep(sp));
@@ -628,9 +628,9 @@ namespace PJ_RingMaker
                     goSub.SetCommandPrompt("Select options or press ENTER to accept");
                     var boolSwep = new OptionToggle(sweepClosedBool, "OFF", "ON");
                     goSub.AddOptionToggle("Closed_Sweep", ref boolSwep);
-                    var boolRebuildXsec = new OptionToggle(sweepMaintainHight, "OFF", "ON");
-                    goSub.AddOptionToggle("Maintain_Hight", ref boolRebuildXsec);
-                    var boolAutoAdjust = new OptionToggle(sweepRebuildXsec, "OFF", "ON");
+                    var boolMaintainHight = new OptionToggle(sweepMaintainHight, "OFF", "ON");
+                    goSub.AddOptionToggle("Maintain_Hight", ref boolMaintainHight);
+                    var boolAutoAdjust = new OptionToggle(sweepAutoAdjust, "OFF", "ON");
                     goSub.AddOptionToggle("Auto_Adjust", ref boolAutoAdjust);
                     var boolSwap = new OptionToggle(sweepFlipRail, "OFF", "ON");
                     goSub.AddOptionToggle("Flip_Rail", ref boolSwap);
@@ -640,8 +640,8 @@ namespace PJ_RingMaker
                     {
                         DelGuidList(mySweepOpt1, doc);
                         sweepClosedBool = boolSwep.CurrentValue;
-                        sweepMaintainHight = boolRebuildXsec.CurrentValue;
-                        sweepRebuildXsec = boolAutoAdjust.CurrentValue;
+                        sweepMaintainHight = boolMaintainHight.CurrentValue;
+                        sweepAutoAdjust = boolAutoAdjust.CurrentValue;
                         sweepFlipRail = boolSwap.CurrentValue;
 
                     }
