@@ -193,10 +193,10 @@ namespace PJ_ProngSetting
                     bottomCrv.Transform(bottomTranny);
 
                     // Only the first piece of each pipe is kept.
-                    Brep[] middleRailBrep = Brep.CreatePipe(topCrv, midDiamVal / 2, true, PipeCapMode.None, true, doc.ModelAbsoluteTolerance, doc.ModelAngleToleranceRadians);
-                    if (middleRailBrep.Length > 0) breps.Add(middleRailBrep[0]);
-                    middleRailBrep = Brep.CreatePipe(bottomCrv, bottomDiamVal / 2, true, PipeCapMode.None, true, doc.ModelAbsoluteTolerance, doc.ModelAngleToleranceRadians);
-                    if (middleRailBrep.Length > 0) breps.Add(middleRailBrep[0]);
+                    Brep[] railBrep = Brep.CreatePipe(topCrv, midDiamVal / 2, true, PipeCapMode.None, true, doc.ModelAbsoluteTolerance, doc.ModelAngleToleranceRadians);
+                    if (railBrep.Length > 0) breps.Add(railBrep[0]);
+                    railBrep = Brep.CreatePipe(bottomCrv, bottomDiamVal / 2, true, PipeCapMode.None, true, doc.ModelAbsoluteTolerance, doc.ModelAngleToleranceRadians);
+                    if (railBrep.Length > 0) breps.Add(railBrep[0]);
                 }
 
                 // The other types build a solid bezel band between an upper and a lower outline.
@@ -355,8 +355,8 @@ namespace PJ_ProngSetting
                     // prong size.
                     Curve[] inCrvs = crv.Offset(mainPlane, -(prongSizeTopVal - prongOffsetVal), doc.ModelAbsoluteTolerance, CurveOffsetCornerStyle.Smooth);
                     Curve insideCrv = inCrvs[0];
-                    Curve[] extraInPrem = mainCrv.Offset(mainPlane, -prongSizeBottomVal, doc.ModelAbsoluteTolerance, CurveOffsetCornerStyle.Smooth);
-                    Curve extraInCrv = extraInPrem[0];
+                    Curve[] extraInCrvs = mainCrv.Offset(mainPlane, -prongSizeBottomVal, doc.ModelAbsoluteTolerance, CurveOffsetCornerStyle.Smooth);
+                    Curve extraInCrv = extraInCrvs[0];
 
                     dLine = new Line(insideCrv.PointAtStart, extraInCrv.PointAtStart).ToNurbsCurve();
                     Brep[] dBrepIn = Brep.CreateFromSweep(insideCrv, extraInCrv, dLine, true, doc.ModelAbsoluteTolerance);
@@ -381,10 +381,10 @@ namespace PJ_ProngSetting
                         // The line back to the centre is then widened by half a size on each side,
                         // giving a rectangle that reaches past the shell on both sides.
                         Point3d prongCrvPt = crv.PointAtLength(prongPointDist);
-                        Vector3d divideCorners = new Vector3d(prongCrvPt - boundingBox.Center);
-                        divideCorners.Unitize();
-                        Transform prongShrinkTransform = Transform.Translation(divideCorners * prongSizeTopVal * 3);
-                        prongCrvPt.Transform(prongShrinkTransform);
+                        Vector3d outwardDir = new Vector3d(prongCrvPt - boundingBox.Center);
+                        outwardDir.Unitize();
+                        Transform outwardShift = Transform.Translation(outwardDir * prongSizeTopVal * 3);
+                        prongCrvPt.Transform(outwardShift);
 
                         NurbsCurve prongsTopLine = new Line(prongCrvPt, bbCenter).ToNurbsCurve();
 
@@ -449,10 +449,10 @@ namespace PJ_ProngSetting
                     for (int i = 0; i < prongNumVal; i++)
                     {
                         Point3d prongCrvPt = crv.PointAtLength(prongPointDist);
-                        Vector3d divideCorners = new Vector3d(prongCrvPt - boundingBox.Center);
-                        divideCorners.Unitize();
-                        Transform prongShrinkTransform = Transform.Translation(divideCorners * prongSizeTopVal / 3);
-                        prongCrvPt.Transform(prongShrinkTransform);
+                        Vector3d outwardDir = new Vector3d(prongCrvPt - boundingBox.Center);
+                        outwardDir.Unitize();
+                        Transform outwardShift = Transform.Translation(outwardDir * prongSizeTopVal / 3);
+                        prongCrvPt.Transform(outwardShift);
 
                         Point3d lowerProngCrvPt = crvExtra.PointAtLength(prongPointDistExtra);
                         // Radius parameters run from 0 to 1 along the pipe, tapering from half the

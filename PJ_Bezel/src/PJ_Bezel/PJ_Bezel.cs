@@ -64,8 +64,8 @@ namespace PJ_Bezel
 
                 if (res == GetResult.Number)
                 {
-                    double distanceRound = go.Number();
-                    Circle cir = new Circle(plane, Point3d.Origin, distanceRound / 2);
+                    double diameter = go.Number();
+                    Circle cir = new Circle(plane, Point3d.Origin, diameter / 2);
                     curve = cir.ToNurbsCurve();
                     break;
                 }
@@ -125,9 +125,9 @@ namespace PJ_Bezel
                 var offsetCone = offsetMaster.DuplicateCurve();
 
                 Rhino.Geometry.Transform translationMatrix1 = Transform.Translation(-plane.ZAxis * depthVal);
-                Rhino.Geometry.Transform translateMatrix2 = Transform.Scale(centrePnt, coneVal);
+                Rhino.Geometry.Transform scaleMatrix = Transform.Scale(centrePnt, coneVal);
 
-                offsetCone.Transform(translateMatrix2);
+                offsetCone.Transform(scaleMatrix);
                 offsetCone.Transform(translationMatrix1);
 
                 var crvStartPnt = offsetMaster.PointAtStart;
@@ -203,7 +203,7 @@ namespace PJ_Bezel
 
                 curveList.Clear();
 
-                var capметBottom = brep.CapPlanarHoles(doc.ModelAbsoluteTolerance);
+                var cappedBottom = brep.CapPlanarHoles(doc.ModelAbsoluteTolerance);
 
                 //Start Top
                 var offsetCrvTop = curve.DuplicateCurve();
@@ -302,22 +302,22 @@ namespace PJ_Bezel
                 //Combine
                 Brep[] booleanResult = null;
                 try
-                { booleanResult = Brep.CreateBooleanDifference(capметBottom, coneResultTopCap, doc.ModelAbsoluteTolerance); }
+                { booleanResult = Brep.CreateBooleanDifference(cappedBottom, coneResultTopCap, doc.ModelAbsoluteTolerance); }
                 catch { ;}
 
                 Guid previewBooleanGuid = new Guid();
-                Guid previewCurveGuid = new Guid();
+                Guid previewTopGuid = new Guid();
 
                 if (booleanResult == null)
                 {
-                    previewBooleanGuid = doc.Objects.AddBrep(capметBottom);
-                    previewCurveGuid = doc.Objects.AddBrep(createTopRoof[0]);
+                    previewBooleanGuid = doc.Objects.AddBrep(cappedBottom);
+                    previewTopGuid = doc.Objects.AddBrep(createTopRoof[0]);
                 }
 
                 else
                 {
                     previewBooleanGuid = doc.Objects.AddBrep(booleanResult[0]);
-                    previewCurveGuid = doc.Objects.AddBrep(createTopRoof[0]);
+                    previewTopGuid = doc.Objects.AddBrep(createTopRoof[0]);
 
                 }
                 doc.Views.Redraw();
@@ -362,7 +362,7 @@ namespace PJ_Bezel
                 flipCurveValue = optionFlip.CurrentValue;
 
                 doc.Objects.Delete(previewBooleanGuid, true);
-                doc.Objects.Delete(previewCurveGuid, true);
+                doc.Objects.Delete(previewTopGuid, true);
 
                 curveList.Clear();
 

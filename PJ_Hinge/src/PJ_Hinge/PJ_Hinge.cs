@@ -35,9 +35,9 @@ namespace PJ_Hinge
         {
 
             Point3d pt = e.CurrentPoint;
-            var viewCircle = new Line(pt1, pt);
-            var newCenter = viewCircle.PointAt(0.5);
-            var circ = new Circle(viewPlane, newCenter, viewCircle.Length / 2);
+            var diameterLine = new Line(pt1, pt);
+            var newCenter = diameterLine.PointAt(0.5);
+            var circ = new Circle(viewPlane, newCenter, diameterLine.Length / 2);
 
 
             e.Display.DrawCircle(circ, Color.BlueViolet);
@@ -132,7 +132,7 @@ namespace PJ_Hinge
             circ1 = new Circle(viewPlane, newCenter, line.Length / 2);
 
             // Set default number used for the first input of the numeric input
-            double defaultNumber1 = 1;
+            double cylinderLength = 1;
 
             var centerLine = new Line(newCenter, viewPlane.Normal, 1000);
 
@@ -148,12 +148,12 @@ namespace PJ_Hinge
             // Store either the picked point or the numeric value in the memory
             if (refLengthResult == GetResult.Number)
             {
-                defaultNumber1 = refLengthPoint.Number();
+                cylinderLength = refLengthPoint.Number();
             }
             else if (refLengthResult == GetResult.Point)
             {
                 Point3d resultPt = refLengthPoint.Point();
-                defaultNumber1 = circ1.Center.DistanceTo(resultPt);
+                cylinderLength = circ1.Center.DistanceTo(resultPt);
             }
             else if (refLengthResult == GetResult.Cancel)
             {
@@ -162,7 +162,7 @@ namespace PJ_Hinge
 
             // Set the plane to conveniently create the cylinder
             Plane newOrPlane = new Plane(viewPlane);
-            Cylinder refCylinder = new Cylinder(circ1, defaultNumber1);
+            Cylinder refCylinder = new Cylinder(circ1, cylinderLength);
 
             newOrPlane.Origin = refCylinder.BasePlane.Origin + refCylinder.Height2 * refCylinder.BasePlane.ZAxis;
             var tweakPlane1 = Transform.Scale(newOrPlane, 1.0, 1.0, 2.0);
@@ -194,12 +194,12 @@ namespace PJ_Hinge
             // Store either the picked point or the numeric value in the dynamic memory
             if (refLengthResult2 == GetResult.Number)
             {
-                defaultNumber1 = refLengthPoint2.Number();
+                cylinderLength = refLengthPoint2.Number();
             }
             else if (refLengthResult2 == GetResult.Point)
             {
                 Point3d resultPt = refLengthPoint2.Point();
-                defaultNumber1 = circ1.Center.DistanceTo(resultPt);
+                cylinderLength = circ1.Center.DistanceTo(resultPt);
             }
 
             // Delete the first cylinder in case the command is cancelled
@@ -210,7 +210,7 @@ namespace PJ_Hinge
             }
 
             // Create the center cylinder
-            Cylinder refCylinder2 = new Cylinder(circ1, defaultNumber1);
+            Cylinder refCylinder2 = new Cylinder(circ1, cylinderLength);
             newOrPlane.Origin = refCylinder2.BasePlane.Origin + refCylinder2.Height2 * refCylinder2.BasePlane.ZAxis;
 
             Brep refBrep2 = refCylinder2.ToBrep(true, true);
@@ -228,7 +228,7 @@ namespace PJ_Hinge
             deleteObjects.Add(brepGuid2);
 
             // Prefix default input value
-            double defaultNumber2 = 0.3;
+            double pinRadius = 0.3;
 
             // Create GetPoint to pick or specify a numeric value for the pin cutting cylinder
             GetPoint refPointCircle = new GetPoint();
@@ -242,12 +242,12 @@ namespace PJ_Hinge
 
             if (refResultCircle == GetResult.Number)
             {
-                defaultNumber2 = refPointCircle.Number();
+                pinRadius = refPointCircle.Number();
             }
             else if (refResultCircle == GetResult.Point)
             {
                 Point3d resultCir = refPointCircle.Point();
-                defaultNumber2 = circ1.Center.DistanceTo(resultCir);
+                pinRadius = circ1.Center.DistanceTo(resultCir);
             }
             else if (refResultCircle == GetResult.Cancel)
             {
@@ -258,7 +258,7 @@ namespace PJ_Hinge
                 return Result.Failure;
             }
 
-            Circle circ2 = new Circle(refCylinder.BasePlane, defaultNumber2);
+            Circle circ2 = new Circle(refCylinder.BasePlane, pinRadius);
             Cylinder refCyl3 = new Cylinder(circ2, refCylinder.Height2);
 
             newOrPlane.Origin = refCylinder.BasePlane.Origin + refCylinder.Height2 * refCylinder.BasePlane.ZAxis;
@@ -311,19 +311,19 @@ namespace PJ_Hinge
             {
                 // Hinge Part 1
                 // Hard combine 1
-                Brep[] combinedHingePartUnion1 = Brep.CreateBooleanDifference(brepCutter, refBrep1, doc.ModelAbsoluteTolerance);
+                Brep[] cutterDifference1 = Brep.CreateBooleanDifference(brepCutter, refBrep1, doc.ModelAbsoluteTolerance);
 
                 // Hard combine 2
-                Brep[] hingeIntersect1 = Brep.CreateBooleanDifference(refBrep1, refBrep2, doc.ModelAbsoluteTolerance);
+                Brep[] refDifference1 = Brep.CreateBooleanDifference(refBrep1, refBrep2, doc.ModelAbsoluteTolerance);
 
                 // Split 1
-                Brep[] hingeSplit = Brep.CreateBooleanSplit(hingeIntersect1, breps, doc.ModelAbsoluteTolerance);
+                Brep[] hingeSplit = Brep.CreateBooleanSplit(refDifference1, breps, doc.ModelAbsoluteTolerance);
 
                 // Split 2
                 Brep[] refSplit1 = Brep.CreateBooleanSplit(refBrep2, brepCutter, doc.ModelAbsoluteTolerance);
 
                 // Soft Combine 1.
-                Brep[] hingeAssemble = { combinedHingePartUnion1[0], hingeSplit[0], hingeSplit[2] };
+                Brep[] hingeAssemble = { cutterDifference1[0], hingeSplit[0], hingeSplit[2] };
                 Brep[] hingeUnion1 = Brep.CreateBooleanUnion(hingeAssemble, doc.ModelAbsoluteTolerance);
 
                 // Delete differences
@@ -338,7 +338,7 @@ namespace PJ_Hinge
                 // Hinge pin 
 
                 // Weld pin parts
-                Brep[] weldPinSplit = { combinedHingePartUnion1[1], refSplit1[0] };
+                Brep[] weldPinSplit = { cutterDifference1[1], refSplit1[0] };
                 Brep[] hingePin = Brep.CreateBooleanUnion(weldPinSplit, doc.ModelAbsoluteTolerance);
 
                 // Delete differences
