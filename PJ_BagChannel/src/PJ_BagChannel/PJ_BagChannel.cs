@@ -128,13 +128,13 @@ namespace PJ_BagChannel
             //create transition planes
             var splits = surface.ToBrep().Split(curves, doc.ModelAbsoluteTolerance);
             var areaList = new List<double>();
-            foreach (var a in splits)
+            foreach (var piece in splits)
             {
-                var area = a.GetBoundingBox(false).Area;
+                var area = piece.GetBoundingBox(false).Area;
                 areaList.Add(area);
             }
             var areaOrderd = areaList
-                .Select((a, b) => new KeyValuePair<int, double>(b, a))
+                .Select((area, index) => new KeyValuePair<int, double>(index, area))
                 .OrderByDescending(c => c.Value).Skip(1).Take(2).ToList();
             // -------------- start ------------
             var srfId = doc.Objects.AddBrep(splits[0]);
@@ -190,7 +190,7 @@ namespace PJ_BagChannel
                 bagCrv3[0].Domain = new Interval(0, 1);
                 if (!baguetteDynamic)
                 {
-                    var bRange = ((Curve)bagCrv3[0].Rebuild(baguetteNumber + 1, 1, false)).DuplicateSegments();
+                    var bRange = bagCrv3[0].Rebuild(baguetteNumber + 1, 1, false).DuplicateSegments();
                     foreach (var mp in bRange)
                     {
                         midPoints.Add(mp.PointAtEnd);
@@ -198,9 +198,9 @@ namespace PJ_BagChannel
                 }
                 else if (baguetteDynamic)
                 {
-                    var rangeB1 = ((Curve)bagCrv1.Rebuild(baguetteNumber + 1, 1, false)).DuplicateSegments();
+                    var rangeB1 = bagCrv1.Rebuild(baguetteNumber + 1, 1, false).DuplicateSegments();
                     foreach (var b in rangeB1) { b.Domain = new Interval(0, 1); }
-                    var rangeB2 = ((Curve)bagCrv2.Rebuild(baguetteNumber + 1, 1, false)).DuplicateSegments();
+                    var rangeB2 = bagCrv2.Rebuild(baguetteNumber + 1, 1, false).DuplicateSegments();
                     foreach (var b in rangeB2) { b.Domain = new Interval(0, 1); }
                     var rangeDiffList = new List<double>();
                     var rangeDiffSum = 0.0;
@@ -215,8 +215,8 @@ namespace PJ_BagChannel
                     for (var rc = 0; rc < baguetteNumber; rc++)
                     {
                         var tt = rSum + rangeDiffList[rc] / rangeDiffSum;
-                        var p21 = bagCrv3[0].PointAt(tt);
-                        midPoints.Add(p21);
+                        var midPt = bagCrv3[0].PointAt(tt);
+                        midPoints.Add(midPt);
                         rSum = tt;
                     }
                 }
@@ -229,11 +229,11 @@ namespace PJ_BagChannel
                 p2List.Add(bagCrv2.PointAtStart);
                 for (var c = 0; c < baguetteNumber - 1; c++)
                 {
-                    var t = bagCrv1.ClosestPoint(midPoints[c], out var t2);
-                    var p1 = bagCrv1.PointAt(t2);
+                    var found = bagCrv1.ClosestPoint(midPoints[c], out var t);
+                    var p1 = bagCrv1.PointAt(t);
                     p1List.Add(p1);
-                    t = bagCrv2.ClosestPoint(midPoints[c], out t2);
-                    var p2 = bagCrv2.PointAt(t2);
+                    found = bagCrv2.ClosestPoint(midPoints[c], out t);
+                    var p2 = bagCrv2.PointAt(t);
                     p2List.Add(p2);
 
                 }
@@ -247,11 +247,11 @@ namespace PJ_BagChannel
                 var loftCurves = new[] { bagCrv1, bagCrv2 };
                 if (gemFlip) loftCurves = new[] { bagCrv2, bagCrv1 };
 
-                var ramp2 = Brep.CreateFromLoft(
+                var loftBreps = Brep.CreateFromLoft(
                         loftCurves,
                         Point3d.Unset, Point3d.Unset, LoftType.Straight, false);
 
-                var baguetteSrf = ramp2[0];
+                var baguetteSrf = loftBreps[0];
                 baguetteSrf.Faces.SplitKinkyFaces();
 
                 // doc/layer setting

@@ -166,7 +166,7 @@ namespace PJ_Prongs
                     for (int i = 0; i < goCurve.ObjectCount; i++)
                     {
                         Curve curveToOrientOn = goCurve.Object(i).Curve();
-                        curveToOrientOn.Domain = new Interval((double)0.0, (double)360);
+                        curveToOrientOn.Domain = new Interval(0.0, 360);
                         curveToOrientOn.ChangeClosedCurveSeam(startDegree);
                         double[] tValues = curveToOrientOn.DivideByCount(numProngs, true);
                         foreach (double t in tValues)

@@ -190,32 +190,32 @@ namespace PJ_VoronoiTest
                 List<Curve> outerBrd = new List<Curve>();
                 for (int k = 1; k < sub.Length; k++)
                 {
-                    List<Curve> crvlist0 = new List<Curve>();
-                    List<Curve> crvlist1 = new List<Curve>();
+                    List<Curve> pulledCrvs = new List<Curve>();
+                    List<Curve> edgeCrvs = new List<Curve>();
                     Curve[] boderCurves = sub[k].DuplicateEdgeCurves();
 
                     foreach (Curve c in boderCurves)
                     {
-                        crvlist1.Add(c);
+                        edgeCrvs.Add(c);
                     }
 
                     bool joined = true;
                     while (joined)
                     {
                         joined = false;
-                        for (int i = 0; i < crvlist1.Count && !joined; i++)
+                        for (int i = 0; i < edgeCrvs.Count && !joined; i++)
                         {
-                            Vector3d vEnd = crvlist1[i].TangentAtEnd;
-                            foreach (Curve cur in crvlist1)
+                            Vector3d vEnd = edgeCrvs[i].TangentAtEnd;
+                            foreach (Curve cur in edgeCrvs)
                             {
                                 Vector3d vStart = cur.TangentAtStart;
-                                if (cur != crvlist1[i] && vEnd.EpsilonEquals(vStart, doc.ModelAbsoluteTolerance) && crvlist1[i].PointAtEnd == cur.PointAtStart)
+                                if (cur != edgeCrvs[i] && vEnd.EpsilonEquals(vStart, doc.ModelAbsoluteTolerance) && edgeCrvs[i].PointAtEnd == cur.PointAtStart)
                                 {
-                                    List<Curve> joinCurves = new List<Curve>() { crvlist1[i], cur };
+                                    List<Curve> joinCurves = new List<Curve>() { edgeCrvs[i], cur };
                                     Curve[] join = Curve.JoinCurves(joinCurves, doc.ModelAbsoluteTolerance);
-                                    crvlist1.RemoveAt(i);
-                                    crvlist1.Remove(cur);
-                                    crvlist1.Add(join[0]);
+                                    edgeCrvs.RemoveAt(i);
+                                    edgeCrvs.Remove(cur);
+                                    edgeCrvs.Add(join[0]);
                                     joined = true;
                                     break;
                                 }
@@ -223,18 +223,18 @@ namespace PJ_VoronoiTest
                         }
                     }
 
-                    foreach (Curve crv in crvlist1)
+                    foreach (Curve crv in edgeCrvs)
                     {
                         NurbsCurve lastCrv = crv.Rebuild(2, 1, false);
                         if (outline != null)
                             lastCrv = crv.ToNurbsCurve();
                         Curve[] outerBoderCurves = Curve.PullToBrepFace(lastCrv, brepFcSurf, doc.ModelAbsoluteTolerance);
-                        crvlist0.Add(outerBoderCurves[0]);
+                        pulledCrvs.Add(outerBoderCurves[0]);
 
                     }
 
 
-                    Curve[] borderCrvs = Curve.JoinCurves(crvlist0, doc.ModelAbsoluteTolerance);
+                    Curve[] borderCrvs = Curve.JoinCurves(pulledCrvs, doc.ModelAbsoluteTolerance);
                     Curve[] inOffset = borderCrvs[0].OffsetOnSurface(surf, offset / 2, doc.ModelAbsoluteTolerance);
                     if (inOffset != null)
                         outerBrd.Add(inOffset[0]);
@@ -250,17 +250,17 @@ namespace PJ_VoronoiTest
 
                 Brep[] cutBreps2 = TrimmingBrep.Split(outerBrd, doc.ModelAbsoluteTolerance);
 
-                List<Brep> AList = new List<Brep>();
+                List<Brep> cutPieces = new List<Brep>();
                 List<double> areaList = new List<double>();
 
                 foreach (Brep srf in cutBreps2)
                 {
-                    AList.Add(srf);
+                    cutPieces.Add(srf);
                     double area = srf.GetBoundingBox(false).Area;
                     areaList.Add(area);
                 }
                 var indexMax = areaList.IndexOf(areaList.Max());
-                AList.RemoveAt(indexMax);
+                cutPieces.RemoveAt(indexMax);
 
                 
 
@@ -275,21 +275,21 @@ namespace PJ_VoronoiTest
                 preCutter.LayerIndex = layAdd;
 
 
-                for (int i = 0; i < AList.Count; i++)
+                for (int i = 0; i < cutPieces.Count; i++)
                 {
                     List<Brep> toJoinS=new List<Brep> { };
                     Point3d topPt = new Point3d();
 
 
-                    Curve[] edge = AList[i].DuplicateNakedEdgeCurves(true, false);
+                    Curve[] edge = cutPieces[i].DuplicateNakedEdgeCurves(true, false);
 
-                    double length= 1000;
+                    double minDist= 1000;
                     foreach (Circle cir in cirList)
                     {
-                        double dist = cir.Center.DistanceTo(AList[i].GetBoundingBox(false).Center);
-                        if (dist < length)
+                        double dist = cir.Center.DistanceTo(cutPieces[i].GetBoundingBox(false).Center);
+                        if (dist < minDist)
                         {
-                            length = dist;
+                            minDist = dist;
                             topPt = Point3d.Add(cir.Center, cir.Normal * height);
                         }
                     }
@@ -301,7 +301,7 @@ namespace PJ_VoronoiTest
                         Brep extBrep = extSurf.ToBrep();
                         toJoinS.Add(extBrep);
                     }
-                    toJoinS.Add(AList[i]);
+                    toJoinS.Add(cutPieces[i]);
                     Brep[] joinedBreps = Brep.JoinBreps(toJoinS, doc.ModelAbsoluteTolerance);
 
                     Guid id=doc.Objects.AddBrep(joinedBreps[0], preCutter);
