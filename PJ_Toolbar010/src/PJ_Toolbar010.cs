@@ -50,8 +50,8 @@ namespace PJ_Toolbar010
 		{
 			// The palette file is looked up beside this assembly, in its Resources folder, so it
 			// must ship there with the add-on.
-			string resourcePath = System.IO.Path.GetDirectoryName(this.Assembly.Location);
-			string resourceDir = System.IO.Path.Combine(resourcePath, "Resources");
+			string assemblyDir = System.IO.Path.GetDirectoryName(this.Assembly.Location);
+			string resourceDir = System.IO.Path.Combine(assemblyDir, "Resources");
 			string paletteFilename = System.IO.Path.Combine(resourceDir, "AllaRia010.plist");
 			bool paletteResult = MacPlatformService.LoadToolPaletteCollection(paletteFilename);
 			// A palette that fails to load is only logged; the add-on still loads, and its command

@@ -32,7 +32,7 @@ namespace PJ_RW
 
             //Data for construct
             var unitType = new[] { "Circumference_mm", "Diameter_mm", "North_America", "No." };
-            var defaultUnitType = 0;
+            var unitTypeIndex = 0;
             var updaterRadius = 1.0;
 
             var  ro_offset1 = new OptionDouble(1.2);
@@ -47,7 +47,7 @@ namespace PJ_RW
             get_number.SetCommandPrompt("Please specify ring-size");
             get_number.AcceptNumber(true, false); // no zero
 
-            var list_option_index = get_number.AddOptionList("UnitType", unitType, defaultUnitType);
+            var list_option_index = get_number.AddOptionList("UnitType", unitType, unitTypeIndex);
             get_number.AddOptionToggle("AddOffsetCurves", ref ro_toggle);
             get_number.AddOptionDouble("Offset1", ref ro_offset1);
             get_number.AddOptionDouble("Offset2", ref ro_offset2);
@@ -64,13 +64,13 @@ namespace PJ_RW
                 {
                     var inputNumber = get_number.Number();
 
-                    if (defaultUnitType == 0)
+                    if (unitTypeIndex == 0)
                         updaterRadius = inputNumber / (2*Math.PI); //mm
-                    else if (defaultUnitType == 1)
+                    else if (unitTypeIndex == 1)
                         updaterRadius = inputNumber / 2; // mm
-                    else if (defaultUnitType == 2)
+                    else if (unitTypeIndex == 2)
                         updaterRadius = (0.8128 * inputNumber + 11.63)/2; // North American size, in mm
-                    else if (defaultUnitType == 3)
+                    else if (unitTypeIndex == 3)
                         updaterRadius = (inputNumber + 40) / (2 * Math.PI); // EU size
 
                     // create circle
@@ -100,7 +100,7 @@ namespace PJ_RW
                 {
                     if (get_number.OptionIndex() == list_option_index)
                     {
-                        defaultUnitType = get_number.Option().CurrentListOptionIndex;
+                        unitTypeIndex = get_number.Option().CurrentListOptionIndex;
                     }
 
                     addOffset = ro_toggle.CurrentValue;

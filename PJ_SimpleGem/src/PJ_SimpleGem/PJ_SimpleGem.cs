@@ -142,7 +142,7 @@ namespace PJ_SimpleGem
           Transform crownXY = Transform.Translation(crvPlane.Normal * gemDiams[i] * rndmCrown / 100.0);
           tableArr[0].Transform(crownXY);
 
-          double insetFactor = (double)rndmPavilionFatness * 0.4 + 60.0;
+          double insetFactor = rndmPavilionFatness * 0.4 + 60.0;
           Curve[] inset = gemCurves[i].Offset(crvPlane, -(gemDiams[i] / 3.0) * (insetFactor - 99.0) * -1.0 / 100.0, tolerance, Rhino.Geometry.CurveOffsetCornerStyle.Sharp);
           if (inset == null) continue;
           Transform inset_xy = Transform.Translation(crvPlane.Normal * -1.0 * (gemDiams[i] * rndmPavilion / 100.0 / 3.0));
@@ -163,11 +163,11 @@ namespace PJ_SimpleGem
           Brep[] gemTemp = Brep.JoinBreps(new Brep[] { crowns[0], pavilion }, tolerance);
 
           // Capped the flat surfaces
-          Brep capped_arr = gemTemp[0].CapPlanarHoles(tolerance);
-          if (null == capped_arr) capped_arr = gemTemp[0];
+          Brep capped = gemTemp[0].CapPlanarHoles(tolerance);
+          if (null == capped) capped = gemTemp[0];
           
           // Keep the gem in an array with the following commands
-          Guid gemId = doc.Objects.AddBrep(capped_arr);
+          Guid gemId = doc.Objects.AddBrep(capped);
           Rhino.DocObjects.RhinoObject gem = doc.Objects.FindId(gemId);
           gem.Attributes.SetUserString("type", "stonesimple");
           gem.CommitChanges();

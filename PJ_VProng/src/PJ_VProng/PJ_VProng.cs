@@ -87,24 +87,24 @@ namespace PJ_VProng
                 return false;
             tolerance = replay.Document.ModelAbsoluteTolerance;
 
-            Curve crv1 = objref0.Curve();
-            if (crv1 == null)
+            Curve startProfile = objref0.Curve();
+            if (startProfile == null)
                 return false;
-            Curve crv2 = objref1.Curve();
-            if (crv2 == null)
+            Curve rail = objref1.Curve();
+            if (rail == null)
                 return false;
-            Curve crv3 = objref2.Curve();
-            if (crv3 == null)
+            Curve endProfile = objref2.Curve();
+            if (endProfile == null)
                 return false;
 
-            Brep[] tm = Brep.CreateFromSweep(crv2, new Curve[] { crv1, crv3 }, Point3d.Unset,
+            Brep[] sweeps = Brep.CreateFromSweep(rail, new Curve[] { startProfile, endProfile }, Point3d.Unset,
                 Point3d.Unset, SweepFrame.Freeform, Vector3d.Unset, false,
                 SweepBlend.Global, SweepMiter.None, tolerance, SweepRebuild.Refit, 0, tolerance);
-            if (tm == null || tm.Length == 0)
+            if (sweeps == null || sweeps.Length == 0)
                 return false;
-            Brep km = tm[0];
-            Brep ff = km.CapPlanarHoles(tolerance);
-            replay.Results[0].UpdateToBrep(ff, null);
+            Brep sweep = sweeps[0];
+            Brep capped = sweep.CapPlanarHoles(tolerance);
+            replay.Results[0].UpdateToBrep(capped, null);
             
             return true;
         }
@@ -169,7 +169,7 @@ namespace PJ_VProng
             var gp2 = new GetPoint();
             gp2.SetCommandPrompt("Set size and direction");
             gp2.DrawLineFromPoint(point1, false);
-            gp2.Constrain( new Plane(point1, new Vector3d(0, 0, 1)),false);
+            gp2.Constrain( new Plane(point1, Vector3d.ZAxis),false);
             gp2.DynamicDraw += new EventHandler<GetPointDrawEventArgs>(RefObjDraw1);
             res = gp2.Get();
             if (res == GetResult.Cancel)
@@ -191,11 +191,11 @@ namespace PJ_VProng
             Transform xfr2 = Transform.Scale(point1, point1.DistanceTo(point2)/1.45);
             c.Transform(xfr2);
             
-            Guid cplane = doc.Objects.AddCurve(c);
+            Guid startProfileId = doc.Objects.AddCurve(c);
 
             bendVal = 1;
             OptionDouble od = new OptionDouble(bendVal);
-            Plane pln2 = new Plane(point1, vec1, new Vector3d(0, 0, 1));
+            Plane pln2 = new Plane(point1, vec1, Vector3d.ZAxis);
 
             GetPoint gp3;
             while (true)
@@ -208,7 +208,7 @@ namespace PJ_VProng
                 res = gp3.Get();
                 if (res == GetResult.Cancel)
                 {
-                    doc.Objects.Delete(cplane, true);
+                    doc.Objects.Delete(startProfileId, true);
                     return Result.Failure;
                 }
                 if (res == GetResult.Point)
@@ -244,7 +244,7 @@ namespace PJ_VProng
             res = gp4.Get();
             if (res == GetResult.Cancel)
             {
-                doc.Objects.Delete(cplane, true);
+                doc.Objects.Delete(startProfileId, true);
                 doc.Objects.Delete(vprong, true);
                 return Result.Failure;
             }
@@ -260,24 +260,24 @@ namespace PJ_VProng
             xfr2 = Transform.Scale(point3, point1.DistanceTo(point4) / 1.45);
             c4.Transform(xfr2);
 
-            Guid cplane2 = doc.Objects.AddCurve(c4);
+            Guid endProfileId = doc.Objects.AddCurve(c4);
 
             // save ObjRefs (history)
-            ObjRef o0 = new ObjRef(Rhino.RhinoDoc.ActiveDoc, cplane);
+            ObjRef o0 = new ObjRef(Rhino.RhinoDoc.ActiveDoc, startProfileId);
             ObjRef o1 = new ObjRef(Rhino.RhinoDoc.ActiveDoc, vprong);
-            ObjRef o2 = new ObjRef(Rhino.RhinoDoc.ActiveDoc, cplane2);
+            ObjRef o2 = new ObjRef(Rhino.RhinoDoc.ActiveDoc, endProfileId);
             HistoryRecord history = new HistoryRecord(this, HISTORY_VERSION); 
             WriteHistory(history, o0, o1, o2);
 
-            Brep[] tt = Brep.CreateFromSweep(rail, new Curve[] { c, c4 }, Point3d.Unset,
+            Brep[] sweeps = Brep.CreateFromSweep(rail, new Curve[] { c, c4 }, Point3d.Unset,
                 Point3d.Unset, SweepFrame.Freeform, Vector3d.Unset, false,
                 SweepBlend.Global, SweepMiter.None, doc.ModelAbsoluteTolerance, SweepRebuild.Refit, 0, doc.ModelAbsoluteTolerance);
-            if (tt == null || tt.Length == 0)
+            if (sweeps == null || sweeps.Length == 0)
                 return Result.Failure;
-            Brep ss = tt[0];
-            Brep ss1 = ss.CapPlanarHoles(doc.ModelAbsoluteTolerance);
+            Brep sweep = sweeps[0];
+            Brep capped = sweep.CapPlanarHoles(doc.ModelAbsoluteTolerance);
 
-            doc.Objects.AddBrep(ss1, null, history, false);
+            doc.Objects.AddBrep(capped, null, history, false);
 
             return Result.Success;
         }
